@@ -1,0 +1,19 @@
+using Android.Bluetooth.LE;
+using Android.Runtime;
+
+using System;
+
+namespace Norvinia
+{
+	/// <summary>
+	/// U paketu Callback.
+	/// </summary>
+	public class Ble
+	{
+		public static long ByteArray2Int64(byte[] bytes)
+		{
+			long value = Convert.ToInt64(BitConverter.ToString(bytes, 0).Replace("-", ""));
+			return value;
+		}
+	}
+}
