@@ -173,7 +173,7 @@ namespace Norvinia
                             Context,
                             Activity.SupportFragmentManager,
                             false,
-                            Resource.Id.frmFragmentContainerConstrained,
+                            Resource.Id.frgOsnovaMasterContent,
                             new FrgObjekat(),
                             bundle,
                             true,

@@ -42,7 +42,7 @@ namespace Norvinia
                     }
                 }
 
-                Shared.Razno.PreferencePut(Android.App.Application.Context, Android.App.Application.Context.Resources.GetString(Resource.String.lang_app), selLang);
+                Shared.Razno.PreferencePut<string>(Android.App.Application.Context, Android.App.Application.Context.Resources.GetString(Resource.String.lang_app), selLang);
             }
         }
 

@@ -15,11 +15,10 @@ using Com.Bumptech.Glide.Request.Target;
 using Com.Bumptech.Glide.Signature;
 using ImageViews.Photo;
 using Shared;
-using Shared.Objects;
 
 namespace Norvinia
 {
-    public class FrgFoto : Fragment, IRequestListener
+    public class FrgFoto : Android.Support.V4.App.Fragment, IRequestListener
     {
         View viewFoto;
         public override void OnCreate(Bundle savedInstanceState)

@@ -489,7 +489,7 @@ namespace Norvinia
                         favoritiList.Add(this.objekatId.ToString(Razno.kulturaEnUs));
                     }
                     favoriti = favoritiList.ToArray();
-                    Razno.PreferencePut(this.Activity, this.Resources.GetString(Resource.String.PREF_FAVORITI), favoriti);
+                    Razno.PreferencePut<string[]>(this.Activity, this.Resources.GetString(Resource.String.PREF_FAVORITI), favoriti);
                     this.PodesiBtnObjekatFavorit();
                };
             }

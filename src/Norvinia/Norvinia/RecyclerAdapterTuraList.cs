@@ -65,7 +65,7 @@ namespace Norvinia
                 Bundle arguments = new Bundle();
                 arguments.PutParcelableArrayList(context.Resources.GetString(Resource.String.key_favoriti), listaTuraItem.ToArray());
                 arguments.PutInt(context.Resources.GetString(Resource.String.key_favoriti_position), position);
-                Shared.Razno.PostaviFragment(context, (context as FragmentActivity).SupportFragmentManager, false, Resource.Id.frmMainContent,
+                Shared.Razno.PostaviFragment(context, (context as FragmentActivity).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent,
                     new FrgTura(), arguments, true, typeof(FrgTura).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, true, typeof(FrgTura).FullName);
             };
         }

@@ -77,7 +77,7 @@ namespace Norvinia
                 }
                 data.PutString(context.Resources.GetString(Resource.String.bundle_TipObjekta), context.Resources.GetString(Resource.String.bundle_TueidObjekat));
                 data.PutInt(context.Resources.GetString(Resource.String.bundle_Id), id);
-                Shared.Razno.PostaviFragment(context, ((Android.Support.V4.App.FragmentActivity)context).SupportFragmentManager, false, Resource.Id.linGlava, new FrgObjekat(), data, false, typeof(FrgObjekat).FullName, FragmentTransaction.TransitFragmentOpen, true, false, typeof(FrgObjekat).FullName);
+                Shared.Razno.PostaviFragment(context, ((Android.Support.V4.App.FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat(), data, false, typeof(FrgObjekat).FullName, FragmentTransaction.TransitFragmentOpen, true, false, typeof(FrgObjekat).FullName);
             };
         }
 

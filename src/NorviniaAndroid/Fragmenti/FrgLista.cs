@@ -221,7 +221,7 @@ namespace Norvinia
 
                     await System.Threading.Tasks.Task.Run(() =>
                     {
-                        lista = Baza.EksponatiObjekat(Resources.GetString(Resource.String.aplikacija_oznaka), ArgTipObjekta == Resources.GetString(Resource.String.bundle_TuraidObjekat) ? Baza.ObjekatTip.Turski : Baza.ObjekatTip.Ekspozicije, ArgIdValue, PreferenceManager.GetDefaultSharedPreferences(Activity).GetString(Context.Resources.GetString(Resource.String.pref_Lang), Resources.GetString(Resource.String.jezik_lat)));
+                        lista = Baza.EksponatiObjekat(Resources.GetString(Resource.String.aplikacija_oznaka), ArgTipObjekta == Resources.GetString(Resource.String.bundle_TuraidObjekat) ? Baza.ObjekatTip.Prostor : Baza.ObjekatTip.Eksponat, ArgIdValue, PreferenceManager.GetDefaultSharedPreferences(Activity).GetString(Context.Resources.GetString(Resource.String.pref_Lang), Resources.GetString(Resource.String.jezik_lat)));
                     });
 
                     PodaciPrikaz(null, lista);

@@ -78,7 +78,7 @@ namespace Norvinia
         {
             Bundle data = new Bundle();
             data.PutString(Resources.GetString(Resource.String.bundle_TuraTip), Resources.GetString(Resource.String.const_tipTureStalna));
-            Shared.Razno.PostaviFragment(Context, ((Android.Support.V4.App.FragmentActivity)Activity).SupportFragmentManager, true, Resource.Id.linGlava, new FrgTure(), data, false, typeof(FrgTure).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, false);
+            Shared.Razno.PostaviFragment(Context, ((Android.Support.V4.App.FragmentActivity)Activity).SupportFragmentManager, true, Resource.Id.frgOsnovaMasterContent, new FrgTure(), data, false, typeof(FrgTure).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, false, typeof(FrgTure).FullName);
             ((Android.App.Activity)Activity).FindViewById<NavigationView>(Resource.Id.navigationView)?.SetCheckedItem(Resource.Id.menuIzlozba);
         }
 

@@ -30,25 +30,25 @@ namespace Norvinia
         }
     }
 
-    class AdapterTure : BaseAdapter<TuraItem>
+    class AdapterTure : BaseAdapter<Tura>
     {
         private Android.App.Activity context;
-        private List<TuraItem> listaTuraItem;
+        private List<Tura> listaTuraItem;
         private string turaTip;            // Obično region orediše ili posebna tura
 
-        public AdapterTure(Android.App.Activity context, List<TuraItem> listaTuraItem, string turaTip)
+        public AdapterTure(Android.App.Activity context, List<Tura> listaTuraItem, string turaTip)
         {
             this.context = context;
             this.listaTuraItem = listaTuraItem;
             this.turaTip = turaTip;
         }
-        public override TuraItem this[int position] => listaTuraItem[position];
+        public override Tura this[int position] => listaTuraItem[position];
         public override int Count => listaTuraItem?.Count ?? 0;
         public override long GetItemId(int position) => listaTuraItem[position].Id;
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            TuraItem turaItem = listaTuraItem[position];
+            Tura turaItem = listaTuraItem[position];
             View view = convertView;
             if (view == null)
             {
@@ -75,7 +75,7 @@ namespace Norvinia
                         Bundle novaKategorija = new Bundle();
                         novaKategorija.PutInt(context.Resources.GetString(Resource.String.parTuraId), turaItem.Id);
 
-                        Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flPregledRegion, new FrgKviz(), novaKategorija,
+                        Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgKviz(), novaKategorija,
                                         true, typeof(FrgKviz).FullName, FragmentTransaction.TransitFragmentOpen, true, typeof(FrgKviz).FullName);
                     };
                 }
@@ -150,7 +150,7 @@ namespace Norvinia
                             novaKategorija.PutString(context.Resources.GetString(Resource.String.parTip), context.Resources.GetString(Resource.String.tura_tip_regija));
                             novaKategorija.PutInt(context.Resources.GetString(Resource.String.parTuraId), turaItem.Id);
 
-                            Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flPregledRegion, new FrgTuraLista(), novaKategorija,
+                            Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgTuraLista(), novaKategorija,
                                             true, typeof(FrgTuraLista).FullName, FragmentTransaction.TransitFragmentOpen, true, typeof(FrgTuraLista).FullName);
                         };
 
@@ -226,7 +226,7 @@ namespace Norvinia
                             novaKategorija.PutString(context.Resources.GetString(Resource.String.parTip), context.Resources.GetString(Resource.String.tura_tip_pojedinacna));
                             novaKategorija.PutInt(context.Resources.GetString(Resource.String.parTuraId), turaItem.Id);
 
-                            Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flPregledRegion, new FrgTuraLista(), novaKategorija,
+                            Shared.Razno.PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgTuraLista(), novaKategorija,
                                             true, typeof(FrgTuraLista).FullName, FragmentTransaction.TransitFragmentOpen, true, typeof(FrgTuraLista).FullName);
                         };
                     }

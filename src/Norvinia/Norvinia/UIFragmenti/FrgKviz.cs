@@ -175,17 +175,17 @@ namespace Norvinia
 								bnd.PutInt(Resources.GetString(Resource.String.intentIdEkran), idStavkeSledeci);
 
 								Razno.PostaviFragment(
-									core: Context,
+									context: Context,
 									fragmentManager: ((FragmentActivity)Context).SupportFragmentManager,
-									istorija: false,
-									idLayout: Resource.Id.flGlavni,
+									clearBackStack: false,
+									containerViewId: Resource.Id.frgOsnovaMasterContent,
 									fragment: new FrgKviz(),
-									dodatno: bnd,
-									dodaj: true,
+									argumenti: bnd,
+									AllowOptimization: true,
 									tag: typeof(FrgKviz).FullName,
-									tran: FragmentTransaction.TransitFragmentFade,
-									k: true,
-									backStackTag: typeof(FrgKviz).FullName
+									transit: FragmentTransaction.TransitFragmentFade,
+									addToBackStack: true,
+									name: typeof(FrgKviz).FullName
 								);
 								return;
 							}
@@ -348,11 +348,11 @@ namespace Norvinia
 					await System.Threading.Tasks.Task.Run(() =>
 					{
 						kviz = Baza.Tura(
-							  tura: Resources.GetString(Resource.String.tableTura),
-							  tip: Baza.TuraTip.Kviz,
-							  idStavke: Arguments.GetInt(Resources.GetString(Resource.String.intentIdEkran), 0),
-							  idTure: null,
-							  jezik: PreferenceManager.GetDefaultSharedPreferences(Activity).GetString(
+							  UstanovaOznaka: Resources.GetString(Resource.String.tableTura),
+							  TuraTip: Baza.TuraTip.Kviz,
+							  TuraId: Arguments.GetInt(Resources.GetString(Resource.String.intentIdEkran), 0),
+							  EksponatiId: null,
+							  LanguageCode: PreferenceManager.GetDefaultSharedPreferences(Activity).GetString(
 								  key: Context.Resources.GetString(Resource.String.sharedJezik),
 								  defValue: Resources.GetString(Resource.String.jezikPodrazumevani)
 							  )
@@ -370,7 +370,7 @@ namespace Norvinia
 									key: Context.Resources.GetString(Resource.String.sharedJezik),
 									defValue: Resources.GetString(Resource.String.jezikPodrazumevani)
 								),
-								state: (SqlTool)null
+								state: null
 							);
 			}
 			catch (Exception ex)

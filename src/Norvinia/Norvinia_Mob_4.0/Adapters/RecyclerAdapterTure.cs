@@ -14,7 +14,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 
-using static Norvinia.Shared.Razno;
+using static Shared.Razno;
 using Android.Support.V4.App;
 
 namespace Norvinia
@@ -74,7 +74,7 @@ namespace Norvinia
                 {
                     Bundle args = new Bundle();
                     args.PutInt(context.Resources.GetString(Resource.String.turaItemValue), listaTuraItem[position].Id);
-                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flContent, new FrgKviz(),
+                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgKviz(),
                       args, true, typeof(FrgKviz).FullName, (int)FragmentTransit.FragmentOpen, true,
                       typeof(FrgKviz).FullName);
                 };
@@ -131,7 +131,7 @@ namespace Norvinia
                     Bundle args = new Bundle();
                     args.PutString(context.Resources.GetString(Resource.String.turaTipKey), context.Resources.GetString(Resource.String.turaTipGPS));
                     args.PutInt(context.Resources.GetString(Resource.String.turaItemValue), listaTuraItem[position].Id);
-                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flContent, new FrgTuraLista(),
+                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgTuraLista(),
                       args, true, typeof(FrgTuraLista).FullName, (int)FragmentTransit.FragmentOpen, true,
                       typeof(FrgTuraLista).FullName);
                 };
@@ -196,7 +196,7 @@ namespace Norvinia
                     Bundle args = new Bundle();
                     args.PutString(context.Resources.GetString(Resource.String.turaTipKey), context.Resources.GetString(Resource.String.turaTipLokacija));
                     args.PutInt(context.Resources.GetString(Resource.String.turaItemValue), listaTuraItem[position].Id);
-                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.flContent, new FrgTuraLista(),
+                    PostaviFragment(context, ((FragmentActivity)context).SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgTuraLista(),
                       args, true, typeof(FrgTuraLista).FullName, (int)FragmentTransit.FragmentOpen, true,
                       typeof(FrgTuraLista).FullName);
                 };

@@ -63,7 +63,7 @@ namespace Norvinia
             if (fileInfo.Exists)
                 fileInfo.Delete();
             if (Resources.GetBoolean(Resource.Boolean.SkriptaObb))
-                Razno.KopirajIzObb<ShareResource.ZipFileContentProvider>(Context, panoramaUri.Path.StartsWith("/") ? panoramaUri.Path.Remove(0, 1) : panoramaUri.Path.Remove(0, 1), fileInfo.FullName);
+                Razno.KopirajIzObb<ZipFileContentProvider>(Context, panoramaUri.Path.StartsWith("/") ? panoramaUri.Path.Remove(0, 1) : panoramaUri.Path.Remove(0, 1), fileInfo.FullName);
             else
                 Razno.KopirajSaUri(Context, Activity.Assets, panoramaUri, fileInfo.FullName);
             Android.Net.Uri panoramaLocalUri = Android.Net.Uri.Parse($"file://{fileInfo.FullName}");
@@ -335,7 +335,7 @@ namespace Norvinia
                                                 args = new Bundle();
                                                 args.PutString(Resources.GetString(Resource.String.varObjekat), Resources.GetString(Resource.String.varProstor));
                                                 args.PutInt(Resources.GetString(Resource.String.varEksponatId), mp.Id);
-                                                Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.mainCont, new FrgObjekat() { }, args, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}",
+                                                Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat() { }, args, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}",
                                                     (int)Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}");
                                             }
                                         }
@@ -381,7 +381,7 @@ namespace Norvinia
                                                     {
                                                         args.PutString(Resources.GetString(Resource.String.varObjekat), Resources.GetString(Resource.String.varEksponat));
                                                         args.PutInt(Resources.GetString(Resource.String.varEksponatId), mp.Id);
-                                                        Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.mainCont, new FrgObjekat() { }, args, true, typeof(FrgObjekat).FullName,
+                                                        Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat() { }, args, true, typeof(FrgObjekat).FullName,
                                                             (int)Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, typeof(FrgObjekat).FullName);
                                                     }
                                                 }
