@@ -1,0 +1,32 @@
+// Stand-in for Mono.Android (Android.Util): Log (into DeviceHost.Log) and DisplayMetrics.
+using System;
+using Android.App;
+
+namespace Android.Util
+{
+    public sealed partial class Log : Java.Lang.Object
+    {
+        public static int Error(string tag, string msg)
+        {
+            string line = "E/" + tag + ": " + msg;
+            Console.Error.WriteLine(line);
+            lock (DeviceHost.Log)
+            {
+                DeviceHost.Log.Add(line);
+            }
+            return line.Length;
+        }
+    }
+
+    public partial class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density { get; set; } = 3f;
+    }
+
+    public partial class AndroidException : Java.Lang.Exception
+    {
+        public AndroidException(string message) : base(message)
+        {
+        }
+    }
+}
