@@ -1,0 +1,228 @@
+// Stand-in for the phone: starts the app as Android's launcher does, takes the user's taps as typed commands and prints the screen.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.Design.Widget;
+using Android.Support.V4.Widget;
+using Android.Views;
+using Android.Widget;
+
+namespace Device
+{
+    public class Phone
+    {
+        readonly string dataDir;
+        int toastsShown, intentsShown, tonesShown;
+
+        public Phone(string dataDir)
+        {
+            this.dataDir = dataDir;
+        }
+
+        /// <summary>Taps the app's icon: the [Application] class, then the MainLauncher activity.</summary>
+        public string Start()
+        {
+            DeviceHost.Start(Assembly.Load("Norvinia"), dataDir);
+            toastsShown = intentsShown = tonesShown = 0;
+            return Screen();
+        }
+
+        /// <summary>Runs one command, lets the main thread do its work, and gives the screen.</summary>
+        public string Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return Screen();
+            }
+            string rest = words.Length > 1 ? words[1] : string.Empty;
+            switch (words[0])
+            {
+                case "tap":
+                    string[] target = rest.Split(' ');
+                    Find(target[0], target.Length > 1 ? int.Parse(target[1]) : 1).PerformClick();
+                    break;
+                case "menu":
+                    if (!Shown(DeviceHost.TopActivity.ContentView, 0, true).Select(p => p.Item1).OfType<NavigationView>().First().Pick(rest))
+                    {
+                        throw new ArgumentException("no menu item " + rest);
+                    }
+                    break;
+                case "search":
+                    EditText box = Views().OfType<EditText>().First();
+                    box.Text = rest;
+                    box.OnEditorAction(box.ImeOptions);
+                    break;
+                case "pick":
+                    Pick(rest);
+                    break;
+                case "back":
+                    DeviceHost.TopActivity?.OnBackPressed();
+                    break;
+                case "wait":
+                    int ms = (int)(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) * 1000);
+                    Looper.RunPending(ms, ms);
+                    break;
+                default:
+                    throw new ArgumentException("unknown command " + words[0]);
+            }
+            Looper.RunPending();
+            return Screen();
+        }
+
+        /// <summary>Picks an item or a button of the open dialog by its text.</summary>
+        void Pick(string text)
+        {
+            Dialog dialog = DeviceHost.Dialogs.Last();
+            int item = dialog.Items?.ToList().IndexOf(text) ?? -1;
+            if (item >= 0)
+            {
+                dialog.ClickItem(item);
+                return;
+            }
+            foreach (DialogButtonType which in Enum.GetValues<DialogButtonType>())
+            {
+                if (dialog.GetButtonText(which) == text)
+                {
+                    dialog.ClickButton(which);
+                    return;
+                }
+            }
+            throw new ArgumentException("the dialog has no " + text);
+        }
+
+        /// <summary>The n-th visible view with that id name.</summary>
+        View Find(string idName, int n)
+        {
+            View view = Views().Where(v => v.Id > 0 && ResourceTable.GetName(v.Id) == idName).Skip(n - 1).FirstOrDefault();
+            return view ?? throw new ArgumentException("no view " + idName + " " + n);
+        }
+
+        /// <summary>The visible views of the front activity, in order.</summary>
+        IEnumerable<View> Views()
+        {
+            return Shown(DeviceHost.TopActivity?.ContentView, 0).Select(p => p.Item1);
+        }
+
+        static IEnumerable<Tuple<View, int>> Shown(View view, int depth, bool withDrawer = false)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible)
+            {
+                yield break;
+            }
+            yield return Tuple.Create(view, depth);
+            var group = view as ViewGroup;
+            if (group == null)
+            {
+                yield break;
+            }
+            var drawer = view as DrawerLayout;
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                View child = group.GetChildAt(i);
+                if (child is NavigationView && drawer != null && !withDrawer && !drawer.IsDrawerOpen(Android.Support.V4.View.GravityCompat.Start))
+                {
+                    continue;
+                }
+                foreach (var shown in Shown(child, depth + 1, withDrawer))
+                {
+                    yield return shown;
+                }
+            }
+        }
+
+        public string Screen()
+        {
+            var screen = new StringBuilder();
+            Activity activity = DeviceHost.TopActivity;
+            screen.AppendLine("== " + (activity == null ? "(no app on screen)" : activity.GetType().Name) + " ==");
+            foreach (var shown in Shown(activity?.ContentView, 0))
+            {
+                string line = Describe(shown.Item1);
+                if (line != null)
+                {
+                    screen.Append(' ', shown.Item2).AppendLine(line);
+                }
+            }
+            foreach (Dialog dialog in DeviceHost.Dialogs)
+            {
+                screen.AppendLine("[dialog] " + dialog.Title + (dialog.Message == null ? string.Empty : ": " + dialog.Message));
+                foreach (string item in dialog.Items ?? new string[0])
+                {
+                    screen.AppendLine("  - " + item);
+                }
+                var buttons = Enum.GetValues<DialogButtonType>().Select(dialog.GetButtonText).Where(b => b != null);
+                if (buttons.Any())
+                {
+                    screen.AppendLine("  buttons: " + string.Join(" | ", buttons));
+                }
+            }
+            foreach (string toast in DeviceHost.Toasts.Skip(toastsShown))
+            {
+                screen.AppendLine("[toast] " + toast);
+            }
+            foreach (Intent intent in DeviceHost.ExternalIntents.Skip(intentsShown))
+            {
+                screen.AppendLine("[intent] " + Describe(intent));
+            }
+            foreach (string tone in DeviceHost.Tones.Skip(tonesShown))
+            {
+                screen.AppendLine("[" + tone + "]");
+            }
+            toastsShown = DeviceHost.Toasts.Count;
+            intentsShown = DeviceHost.ExternalIntents.Count;
+            tonesShown = DeviceHost.Tones.Count;
+            return screen.ToString();
+        }
+
+        static string Describe(View view)
+        {
+            var parts = new List<string>();
+            if (view.Id > 0)
+            {
+                parts.Add(ResourceTable.GetName(view.Id) + ":");
+            }
+            var text = view as TextView;
+            if (text != null && !string.IsNullOrEmpty(text.Text))
+            {
+                parts.Add("\"" + text.Text.Replace("\n", "\\n") + "\"");
+            }
+            var image = view as ImageView;
+            if (image?.ShownSource != null)
+            {
+                parts.Add("[" + image.ShownSource + (image.ShownWidth < 0 ? string.Empty : " " + image.ShownWidth + "x" + image.ShownHeight) + "]");
+            }
+            string drawable = text?.GetCompoundDrawables().FirstOrDefault(d => d != null)?.Source;
+            if (drawable != null)
+            {
+                parts.Add("[" + drawable + "]");
+            }
+            var compound = view as CompoundButton;
+            if (compound != null)
+            {
+                parts.Add(compound.Checked ? "(checked)" : "(unchecked)");
+            }
+            if (view.GetX() != 0 || view.GetY() != 0)
+            {
+                parts.Add("@" + view.GetX() + "," + view.GetY());
+            }
+            if (!view.Enabled)
+            {
+                parts.Add("(disabled)");
+            }
+            return parts.Count == 0 ? null : view.GetType().Name + " " + string.Join(" ", parts);
+        }
+
+        static string Describe(Intent intent)
+        {
+            Intent target = intent.Action == Intent.ActionChooser ? (Intent)intent.Extras.GetParcelable(Intent.ExtraIntent) : intent;
+            return string.Join(" ", new[] { target.Action, target.Data?.ToString(), target.Type, target.GetStringExtra(Intent.ExtraText) }.Where(s => s != null));
+        }
+    }
+}
