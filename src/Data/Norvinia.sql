@@ -150,13 +150,16 @@ INSERT INTO Predmet (PredmetID, MUZEJSKI_PREDMET_mr_id, PredmetInventarskiBroj, 
     (1, 301, '0001', '', NULL, 2, 1),
     (2, 302, '0002', '', NULL, 2, 1),
     (3, 303, '0003', '', 2, 2, 1),
-    (4, 304, '0004', '', 2, 2, 1);
+    (4, 304, '0004', '', 2, 2, 1),
+    (5, 305, '0005', '', NULL, 2, 1);
 
 INSERT INTO Predm_oj (Predm_oj_PredmetID, Predm_oj_id_oraaa, Predm_oj_id_lokac, Predm_oj_x, Predm_oj_y, Predm_oj_sort, Predm_oj_o) VALUES
     (1, 1, 2, 12, 10, 1, '0001'),
     (2, 1, 2, 20, 15, 2, '0002'),
     (3, 1, 2, 24, 18, 3, '0003'),
-    (4, 1, 2, 28, 12, 4, '0004');
+    (4, 1, 2, 28, 12, 4, '0004'),
+    -- a piece the collection keeps in the Small Hall: the hall counts it, but it is not on show (no list, no map)
+    (5, 2, 3, 0, 0, 1, '0005');
 
 -- The tour (1, with a price), the exhibition (2) and the quiz (3).
 INSERT INTO Tura_z (Tura_z_id, Tura_z_o, Tura_z_mr_id, Tura_z_id_oraaa, Tura_z_tip, Tura_z_audio, Tura_z_decija, Tura_z_znakovna, Tura_z_cena, Tura_z_d_od, Tura_z_d_do) VALUES
@@ -269,8 +272,8 @@ INSERT INTO Prev (Mr_id_1, Prev_jezik_id, Prev_Polje_naziv_teh_dok_o, Prev_tekst
     (402, 2, 'Tura_z_share_tekst', 'The Ancient heritage exhibition'),
     (403, 1, 'Tura_z_n', 'Kviz o muzeju'),
     (403, 2, 'Tura_z_n', 'Museum quiz'),
-    (403, 1, 'Tura_z_opis', '<p>Tri pitanja o muzeju.</p>'),
-    (403, 2, 'Tura_z_opis', '<p>Three questions about the museum.</p>'),
+    (403, 1, 'Tura_z_opis', 'Tri pitanja o muzeju.'),
+    (403, 2, 'Tura_z_opis', 'Three questions about the museum.'),
     (403, 1, 'Tura_z_share_tekst', 'Kviz Muzeja Norvinije'),
     (403, 2, 'Tura_z_share_tekst', 'The Norvinia Museum quiz'),
     -- tour items

@@ -187,6 +187,9 @@ namespace Norvinia
 			// aapt resource value: 0x7F060018
 			public const int frmSkeniranjeConstrained = 2131099672;
 			
+			// aapt resource value: 0x7F0600A0
+			public const int frmSkeniranjeOverlay = 2131099808;
+			
 			// aapt resource value: 0x7F060019
 			public const int frmTuraChildContainer = 2131099673;
 			

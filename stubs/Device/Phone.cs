@@ -48,6 +48,16 @@ namespace Device
                     string[] target = rest.Split(' ');
                     Find(target[0], target.Length > 1 ? int.Parse(target[1]) : 1).PerformClick();
                     break;
+                case "pin":
+                    Views().OfType<ImageButton>().Where(b => b.Id <= 0).ElementAt(int.Parse(rest) - 1).PerformClick();
+                    break;
+                case "pref":
+                    Views().First(v => (v.Tag as Android.Support.V7.Preferences.Preference)?.Key == rest).PerformClick();
+                    break;
+                case "seek":
+                    string[] seek = rest.Split(' ');
+                    ((SeekBar)Find(seek[0], 1)).Drag(int.Parse(seek[1]));
+                    break;
                 case "menu":
                     if (!Shown(DeviceHost.TopActivity.ContentView, 0, true).Select(p => p.Item1).OfType<NavigationView>().First().Pick(rest))
                     {
@@ -68,6 +78,18 @@ namespace Device
                 case "wait":
                     int ms = (int)(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) * 1000);
                     Looper.RunPending(ms, ms);
+                    break;
+                case "scan":
+                    var code = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200 } }.Write(rest);
+                    ZXing.Mobile.CameraStandIn.Frame(new ZXing.RGBLuminanceSource(code.Pixels, code.Width, code.Height, ZXing.RGBLuminanceSource.BitmapFormat.BGRA32));
+                    break;
+                case "beacon":
+                    byte[][] uid = rest.Split(' ').Select(Convert.FromHexString).ToArray();
+                    byte[] advertisement = new byte[] { 2, 0x01, 0x06, 3, 0x03, 0xAA, 0xFE, (byte)(uid[0].Length + uid[1].Length + 7), 0x16, 0xAA, 0xFE, 0x00, 0xEE }.Concat(uid[0]).Concat(uid[1]).Concat(new byte[2]).ToArray();
+                    Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BluetoothLeScanner?.Deliver(advertisement, BitConverter.ToString(uid[1]).Replace('-', ':'), -60);
+                    break;
+                case "bluetooth":
+                    _ = rest == "on" ? Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable() : Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Disable();
                     break;
                 default:
                     throw new ArgumentException("unknown command " + words[0]);
@@ -163,6 +185,15 @@ namespace Device
                     screen.AppendLine("  buttons: " + string.Join(" | ", buttons));
                 }
             }
+            ZXing.Mobile.MobileBarcodeScanningOptions scanning = ZXing.Mobile.CameraStandIn.Scanning;
+            if (scanning != null)
+            {
+                screen.AppendLine("[camera] scanning " + string.Join(",", scanning.PossibleFormats) + (ZXing.Mobile.CameraStandIn.TorchOn ? ", torch on" : string.Empty));
+            }
+            foreach (Android.Media.MediaPlayer player in DeviceHost.Players)
+            {
+                screen.AppendLine("[audio " + player.Source + (player.IsPlaying ? " playing " : " paused ") + TimeSpan.FromMilliseconds(player.CurrentPosition).ToString(@"m\:ss") + "/" + TimeSpan.FromMilliseconds(player.Duration).ToString(@"m\:ss") + "]");
+            }
             foreach (string toast in DeviceHost.Toasts.Skip(toastsShown))
             {
                 screen.AppendLine("[toast] " + toast);
@@ -188,6 +219,11 @@ namespace Device
             {
                 parts.Add(ResourceTable.GetName(view.Id) + ":");
             }
+            var preference = view.Tag as Android.Support.V7.Preferences.Preference;
+            if (preference != null)
+            {
+                parts.Add("pref " + preference.Key + ":");
+            }
             var text = view as TextView;
             if (text != null && !string.IsNullOrEmpty(text.Text))
             {
@@ -203,6 +239,16 @@ namespace Device
             {
                 parts.Add("[" + drawable + "]");
             }
+            var progress = view as ProgressBar;
+            if (progress != null)
+            {
+                parts.Add(progress.Progress + "/" + progress.Max);
+            }
+            var video = view as VideoView;
+            if (video?.VideoUri != null)
+            {
+                parts.Add("[" + video.VideoUri + (video.IsPlaying ? " playing" : string.Empty) + "]");
+            }
             var compound = view as CompoundButton;
             if (compound != null)
             {
@@ -211,6 +257,14 @@ namespace Device
             if (view.GetX() != 0 || view.GetY() != 0)
             {
                 parts.Add("@" + view.GetX() + "," + view.GetY());
+            }
+            if (view.Alpha < 1)
+            {
+                parts.Add("(dim)");
+            }
+            if (view.BackgroundTintList != null)
+            {
+                parts.Add("(tint " + new Android.Graphics.Color(view.BackgroundTintList.DefaultColor) + ")");
             }
             if (!view.Enabled)
             {

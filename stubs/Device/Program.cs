@@ -6,12 +6,20 @@ namespace Device
 {
     static class Program
     {
-        const string Help = "commands: tap ID [N] | menu ITEM | search TEXT | pick TEXT | back | wait SECONDS | quit";
+        const string Help = "commands: tap ID [N] | pin N | pref KEY | menu ITEM | search TEXT | pick TEXT | seek ID PROGRESS | back | wait SECONDS | scan TEXT | beacon NAMESPACEHEX INSTANCEHEX | bluetooth on|off | quit";
 
         static void Main(string[] args)
         {
             string dataDir = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "device-data");
             var phone = new Phone(dataDir);
+            try
+            {
+                Server.MobileServer.Start();
+            }
+            catch (System.Net.HttpListenerException ex)
+            {
+                Console.WriteLine("! museum web service: " + ex.Message);
+            }
             Console.WriteLine(Help);
             Console.Write(phone.Start());
             string line;

@@ -112,7 +112,7 @@ namespace Norvinia
             }
             else if (itemId == Resource.Id.menuSkeniranje)
             {
-                Razno.PostaviFragment(this, SupportFragmentManager, true, Resource.Id.frgOsnovaMasterContent, new FrgSkeniranje(), null, false, typeof(FrgSkeniranje).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, true, typeof(FrgSkeniranje).FullName);
+                Razno.PostaviFragment(this, SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgSkeniranje(), null, false, typeof(FrgSkeniranje).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, true, typeof(FrgSkeniranje).FullName);
             }
             else if (itemId == Resource.Id.menuPodesavanja)
             {

@@ -103,6 +103,15 @@ namespace Android.Content
             }
         }
 
+        /// <summary>A new process has no receivers registered.</summary>
+        internal static void ForgetReceivers()
+        {
+            lock (receivers)
+            {
+                receivers.Clear();
+            }
+        }
+
         /// <summary>Delivers the intent on the main thread to every registered receiver whose filter has its action.</summary>
         public virtual void SendBroadcast(Intent intent)
         {

@@ -37,6 +37,9 @@ namespace Android.App
 
         public static List<string> Tones { get; } = new List<string>();
 
+        /// <summary>The media players that hold a source (until reset or released).</summary>
+        public static List<Android.Media.MediaPlayer> Players { get; } = new List<Android.Media.MediaPlayer>();
+
         public static List<string> Log { get; } = new List<string>();
 
         public static string DataDir { get; private set; }
@@ -72,8 +75,13 @@ namespace Android.App
             Toasts.Clear();
             Dialogs.Clear();
             Tones.Clear();
+            Players.Clear();
             Log.Clear();
             SharedPreferences.Forget();
+            Context.ForgetReceivers();
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BluetoothLeScanner.StopAll();
+            ZXing.Mobile.CameraStandIn.Scanner?.StopScanning();
             DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(DataDir);
             System.Environment.SetEnvironmentVariable("HOME", DataDir);

@@ -136,6 +136,20 @@ namespace Android.Graphics
         {
         }
 
+        public void SetScale(float sx, float sy)
+        {
+            values[0] = sx;
+            values[1] = values[2] = values[3] = values[5] = 0;
+            values[4] = sy;
+        }
+
+        public bool PostTranslate(float dx, float dy)
+        {
+            values[2] += dx;
+            values[5] += dy;
+            return true;
+        }
+
         public bool MapRect(RectF rect)
         {
             float x1 = values[0] * rect.Left + values[1] * rect.Top + values[2];

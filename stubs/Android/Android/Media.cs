@@ -69,21 +69,29 @@ namespace Android.Media
         }
     }
 
-    /// <summary>Plays nothing audible: keeps the position of a source whose length is taken as 128 kbit/s audio.</summary>
+    /// <summary>
+    /// Plays nothing audible: keeps the position of a source whose length is played at the bitrate of its
+    /// MPEG audio frame header (128 kbit/s without one).
+    /// </summary>
     public partial class MediaPlayer : Java.Lang.Object
     {
-        const int BytesPerMillisecond = 16;
+        static readonly int[] Mpeg1Layer3 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320 };
+        static readonly int[] Mpeg2Layer3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160 };
 
         readonly Stopwatch playing = new Stopwatch();
         long length = -1;
+        double bytesPerMillisecond;
         int startPosition;
         bool prepared;
 
         public event EventHandler Prepared;
 
+        /// <summary>Stand-in only: what the player was given to play (the device prints it).</summary>
+        public string Source { get; private set; }
+
         public int Duration
         {
-            get { return prepared ? (int)(length / BytesPerMillisecond) : 0; }
+            get { return prepared ? (int)(length / bytesPerMillisecond) : 0; }
         }
 
         public int CurrentPosition
@@ -102,6 +110,8 @@ namespace Android.Media
             length = -1;
             startPosition = 0;
             prepared = false;
+            Source = null;
+            DeviceHost.Players.Remove(this);
         }
 
         public void SetAudioAttributes(AudioAttributes attributes)
@@ -116,24 +126,31 @@ namespace Android.Media
                 {
                     throw new Java.IO.IOException("setDataSource failed: " + uri);
                 }
-                length = Length(stream);
+                Read(stream, uri.ToString());
             }
         }
 
         public void SetDataSource(AssetFileDescriptor afd)
         {
-            length = afd.Length;
+            using (var stream = afd.CreateInputStream())
+            {
+                Read(stream, "asset");
+            }
         }
 
-        static long Length(System.IO.Stream stream)
+        void Read(System.IO.Stream stream, string source)
         {
-            if (stream.CanSeek)
-            {
-                return stream.Length;
-            }
             var buffer = new MemoryStream();
             stream.CopyTo(buffer);
-            return buffer.Length;
+            byte[] bytes = buffer.ToArray();
+            length = bytes.Length;
+            bytesPerMillisecond = 16;
+            if (length > 2 && bytes[0] == 0xFF && (bytes[1] & 0xE6) == 0xE2)
+            {
+                bytesPerMillisecond = ((bytes[1] & 0x08) != 0 ? Mpeg1Layer3 : Mpeg2Layer3)[bytes[2] >> 4] / 8.0;
+            }
+            Source = source;
+            DeviceHost.Players.Add(this);
         }
 
         public void Prepare()

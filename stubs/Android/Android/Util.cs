@@ -21,6 +21,11 @@ namespace Android.Util
     public partial class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 3f;
+
+        /// <summary>The stand-in phone's screen: 1080 x 1920 pixels (360 x 640 dp).</summary>
+        public int WidthPixels { get; set; } = 1080;
+
+        public int HeightPixels { get; set; } = 1920;
     }
 
     public partial class AndroidException : Java.Lang.Exception

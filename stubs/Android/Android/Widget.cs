@@ -436,9 +436,13 @@ namespace Android.Widget
             IsPlaying = false;
         }
 
+        /// <summary>Plays when the URI gives bytes (the content provider, an asset or a file).</summary>
         public void Start()
         {
-            IsPlaying = VideoUri != null;
+            using (var stream = Android.Content.ContentResolver.OpenStream(VideoUri))
+            {
+                IsPlaying = stream != null;
+            }
         }
     }
 }

@@ -109,15 +109,14 @@ namespace Android.Gms.Panorama
 
         public static readonly IPanoramaApi PanoramaApi = new PanoramaApiImpl();
 
+        /// <summary>The call succeeds; as for an image that is no panorama, there is no viewer intent when the file cannot be read.</summary>
         sealed class PanoramaApiImpl : Java.Lang.Object, IPanoramaApi
         {
             public Task<IPanoramaApiPanoramaResult> LoadPanoramaInfoAsync(GoogleApiClient client, Android.Net.Uri uri)
             {
                 System.IO.Stream panorama = ContentResolver.OpenStream(uri);
                 panorama?.Dispose();
-                IPanoramaApiPanoramaResult result = panorama != null
-                    ? new PanoramaResult(new Statuses(0), new Intent(Intent.ActionView, uri))
-                    : new PanoramaResult(new Statuses(13), null);
+                IPanoramaApiPanoramaResult result = new PanoramaResult(new Statuses(0), panorama != null ? new Intent(Intent.ActionView, uri) : null);
                 return Task.FromResult(result);
             }
         }

@@ -1,4 +1,4 @@
-// Replacement for PhotoView (ImageViews.Photo): an ImageView that reports the rect its image is shown in whenever the image or its matrix changes.
+// Replacement for PhotoView (ImageViews.Photo): an ImageView that fits its image into the view and reports the rect the image is shown in whenever the image changes.
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -30,11 +30,19 @@ namespace ImageViews.Photo
             }
         }
 
-        /// <summary>A new image resets the zoom: the image is shown at its own size from the top left.</summary>
+        /// <summary>A new image resets the zoom: the image is fitted into the view (match_parent: the screen) and centred, as FIT_CENTER does.</summary>
         public override void SetImageDrawable(Drawable drawable)
         {
             base.SetImageDrawable(drawable);
             ImageMatrix = new Matrix();
+            if (drawable != null && drawable.IntrinsicWidth > 0 && drawable.IntrinsicHeight > 0)
+            {
+                float viewWidth = Context.Resources.DisplayMetrics.WidthPixels;
+                float viewHeight = Context.Resources.DisplayMetrics.HeightPixels;
+                float scale = Math.Min(viewWidth / drawable.IntrinsicWidth, viewHeight / drawable.IntrinsicHeight);
+                ImageMatrix.SetScale(scale, scale);
+                ImageMatrix.PostTranslate((viewWidth - drawable.IntrinsicWidth * scale) / 2, (viewHeight - drawable.IntrinsicHeight * scale) / 2);
+            }
             RectF rect = DisplayRect;
             if (rect != null)
             {

@@ -66,7 +66,7 @@ namespace Android.Support.V7.Preferences
 
         internal virtual View CreateView(Context context)
         {
-            var row = new LinearLayout(context);
+            var row = new LinearLayout(context) { Tag = this };
             var titleView = new TextView(context) { Text = Title ?? string.Empty };
             summaryView = new TextView(context) { Text = SummaryText ?? string.Empty };
             titleView.Click += (sender, e) => OnClick();

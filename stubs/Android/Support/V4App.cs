@@ -77,6 +77,7 @@ namespace Android.Support.V4.App
                 if (childManager == null)
                 {
                     childManager = new FragmentManager(null, this);
+                    childManager.DispatchState(state);
                 }
                 return childManager;
             }

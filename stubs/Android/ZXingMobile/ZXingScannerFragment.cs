@@ -33,6 +33,12 @@ namespace ZXing.Mobile
 
         internal static ZXingScannerFragment Scanner { get; set; }
 
+        /// <summary>The options of the running scan; null while nothing scans.</summary>
+        public static MobileBarcodeScanningOptions Scanning
+        {
+            get { return Scanner?.options; }
+        }
+
         /// <summary>Shows the camera a frame; returns the decoded result when a scanning fragment read a code from it.</summary>
         public static Result Frame(LuminanceSource frame)
         {
@@ -43,7 +49,7 @@ namespace ZXing.Mobile
     public partial class ZXingScannerFragment : Android.Support.V4.App.Fragment
     {
         Action<Result> scanResultHandler;
-        MobileBarcodeScanningOptions options;
+        internal MobileBarcodeScanningOptions options;
         DateTime lastResult = DateTime.MinValue;
 
         public bool UseCustomOverlayView { get; set; }
