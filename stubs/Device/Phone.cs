@@ -73,7 +73,14 @@ namespace Device
                     Pick(rest);
                     break;
                 case "back":
-                    DeviceHost.TopActivity?.OnBackPressed();
+                    if (DeviceHost.Dialogs.Count > 0)
+                    {
+                        DeviceHost.Dialogs.Last().Dismiss();
+                    }
+                    else
+                    {
+                        DeviceHost.TopActivity?.OnBackPressed();
+                    }
                     break;
                 case "wait":
                     int ms = (int)(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) * 1000);
