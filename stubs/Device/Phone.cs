@@ -59,7 +59,9 @@ namespace Device
                     ((SeekBar)Find(seek[0], 1)).Drag(int.Parse(seek[1]));
                     break;
                 case "menu":
-                    if (!Shown(DeviceHost.TopActivity.ContentView, 0, true).Select(p => p.Item1).OfType<NavigationView>().First().Pick(rest))
+                    var all = Shown(DeviceHost.TopActivity.ContentView, 0, true).Select(p => p.Item1).ToList();
+                    all.OfType<DrawerLayout>().FirstOrDefault()?.OpenDrawer(Android.Support.V4.View.GravityCompat.Start);
+                    if (!all.OfType<NavigationView>().First().Pick(rest))
                     {
                         throw new ArgumentException("no menu item " + rest);
                     }
@@ -282,8 +284,7 @@ namespace Device
 
         static string Describe(Intent intent)
         {
-            Intent target = intent.Action == Intent.ActionChooser ? (Intent)intent.Extras.GetParcelable(Intent.ExtraIntent) : intent;
-            return string.Join(" ", new[] { target.Action, target.Data?.ToString(), target.Type, target.GetStringExtra(Intent.ExtraText) }.Where(s => s != null));
+            return string.Join(" ", new[] { intent.Action, intent.Data?.ToString(), intent.Type, intent.GetStringExtra(Intent.ExtraText) }.Where(s => s != null));
         }
     }
 }

@@ -37,15 +37,6 @@ namespace Android.Content
             get { return DeviceHost.PackageName; }
         }
 
-        public virtual Java.IO.File FilesDir
-        {
-            get
-            {
-                Directory.CreateDirectory(DeviceHost.DataDir);
-                return new Java.IO.File(DeviceHost.DataDir);
-            }
-        }
-
         public virtual ContentResolver ContentResolver
         {
             get { return new ContentResolver(); }
@@ -165,11 +156,6 @@ namespace Android.Content
         {
         }
 
-        public Context BaseContext
-        {
-            get { return mBase; }
-        }
-
         protected virtual void AttachBaseContext(Context @base)
         {
             if (mBase != null)
@@ -214,10 +200,7 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraTitle = "android.intent.extra.TITLE";
 
         public Intent()
         {
@@ -251,11 +234,6 @@ namespace Android.Content
         public ActivityFlags Flags { get; set; }
 
         public Bundle Extras { get; private set; }
-
-        public static Intent CreateChooser(Intent target, string title)
-        {
-            return new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
-        }
 
         public Intent SetAction(string action)
         {

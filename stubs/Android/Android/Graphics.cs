@@ -19,41 +19,6 @@ namespace Android.Graphics
             argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
         }
 
-        public byte A
-        {
-            get { return (byte)(argb >> 24); }
-        }
-
-        public byte R
-        {
-            get { return (byte)(argb >> 16); }
-        }
-
-        public byte G
-        {
-            get { return (byte)(argb >> 8); }
-        }
-
-        public byte B
-        {
-            get { return (byte)argb; }
-        }
-
-        public static Color Transparent
-        {
-            get { return new Color(0); }
-        }
-
-        public static Color Black
-        {
-            get { return new Color(0, 0, 0, 255); }
-        }
-
-        public static Color White
-        {
-            get { return new Color(255, 255, 255, 255); }
-        }
-
         public static Color Red
         {
             get { return new Color(255, 0, 0, 255); }

@@ -17,9 +17,6 @@ namespace Android.Locations
 {
     public partial class Location : Java.Lang.Object
     {
-        public double Latitude { get; set; }
-
-        public double Longitude { get; set; }
     }
 }
 

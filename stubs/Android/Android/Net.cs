@@ -45,11 +45,6 @@ namespace Android.Net
             get { return (EncodedPath ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList(); }
         }
 
-        public string LastPathSegment
-        {
-            get { return PathSegments.LastOrDefault(); }
-        }
-
         public override string ToString()
         {
             return text;

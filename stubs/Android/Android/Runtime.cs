@@ -49,7 +49,6 @@ namespace Android.Runtime
 
         public string Name { get; }
 
-        public bool DoNotGenerateAcw { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.All)]

@@ -100,11 +100,6 @@ namespace Android.Views
             PaddingBottom = bottom;
         }
 
-        public void SetBackgroundColor(Color color)
-        {
-            Background = new ColorDrawable(color);
-        }
-
         public void SetBackgroundResource(int resid)
         {
             Background = resid == 0 ? null : new ResourceDrawable(resid);
@@ -232,8 +227,6 @@ namespace Android.Views
 
         public partial class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1;
-            public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
             {

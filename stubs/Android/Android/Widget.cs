@@ -30,12 +30,6 @@ namespace Android.Widget
             }
         }
 
-        public Java.Lang.ICharSequence TextFormatted
-        {
-            get { return textFormatted ?? new Android.Text.SpannedString(text); }
-            set { SetText(value, BufferType.Normal); }
-        }
-
         public string Hint { get; set; }
 
         public ImeAction ImeOptions { get; set; }

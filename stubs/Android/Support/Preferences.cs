@@ -94,16 +94,6 @@ namespace Android.Support.V7.Preferences
         {
         }
 
-        public int PreferenceCount
-        {
-            get { return preferences.Count; }
-        }
-
-        public Preference GetPreference(int index)
-        {
-            return preferences[index];
-        }
-
         public bool AddPreference(Preference preference)
         {
             preferences.Add(preference);
@@ -244,20 +234,6 @@ namespace Android.Support.V7.Preferences
         public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             return PreferenceScreen?.CreateView(Context);
-        }
-
-        public void AddPreferencesFromResource(int preferencesResId)
-        {
-            var screen = Inflate(preferencesResId);
-            if (PreferenceScreen == null)
-            {
-                PreferenceScreen = (PreferenceScreen)screen;
-                return;
-            }
-            foreach (Preference preference in Enumerable.Range(0, ((PreferenceGroup)screen).PreferenceCount).Select(((PreferenceGroup)screen).GetPreference))
-            {
-                PreferenceScreen.AddPreference(preference);
-            }
         }
 
         public void SetPreferencesFromResource(int preferencesResId, string key)

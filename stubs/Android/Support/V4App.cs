@@ -282,11 +282,6 @@ namespace Android.Support.V4.App
             return Enumerable.Reverse(added).FirstOrDefault(f => f.Tag == tag) ?? Enumerable.Reverse(active).FirstOrDefault(f => f.Tag == tag);
         }
 
-        public Fragment FindFragmentById(int id)
-        {
-            return Enumerable.Reverse(added).FirstOrDefault(f => f.Id == id) ?? Enumerable.Reverse(active).FirstOrDefault(f => f.Id == id);
-        }
-
         public void PopBackStack()
         {
             Enqueue(() => Pop(null, -1, 0));
@@ -656,7 +651,6 @@ namespace Android.Support.V4.App
         public const int TransitNone = 0;
         public const int TransitFragmentOpen = 4097;
         public const int TransitFragmentFade = 4099;
-        public const int TransitFragmentClose = 8194;
 
         internal sealed class Op
         {

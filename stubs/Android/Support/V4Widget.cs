@@ -22,11 +22,6 @@ namespace Android.Support.V4.Widget
             open = false;
         }
 
-        public void CloseDrawers()
-        {
-            open = false;
-        }
-
         public bool IsDrawerOpen(int gravity)
         {
             return open;

@@ -25,20 +25,10 @@ namespace Android.Support.V7.Widget
             Bind();
         }
 
-        public Adapter GetAdapter()
-        {
-            return adapter;
-        }
-
         public void SetLayoutManager(LayoutManager layout)
         {
             this.layout = layout;
             Bind();
-        }
-
-        public LayoutManager GetLayoutManager()
-        {
-            return layout;
         }
 
         public void AddItemDecoration(ItemDecoration decor)
@@ -79,13 +69,6 @@ namespace Android.Support.V7.Widget
                 return 0;
             }
 
-            public void NotifyDataSetChanged()
-            {
-                foreach (RecyclerView recyclerView in recyclerViews.ToArray())
-                {
-                    recyclerView.Bind();
-                }
-            }
         }
 
         public abstract partial class ViewHolder : Java.Lang.Object
