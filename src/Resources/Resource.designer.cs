@@ -187,212 +187,212 @@ namespace Norvinia
 			// aapt resource value: 0x7F060018
 			public const int frmSkeniranjeConstrained = 2131099672;
 			
-			// aapt resource value: 0x7F0600A0
-			public const int frmSkeniranjeOverlay = 2131099808;
-			
 			// aapt resource value: 0x7F060019
-			public const int frmTuraChildContainer = 2131099673;
+			public const int frmSkeniranjeOverlay = 2131099673;
 			
 			// aapt resource value: 0x7F06001A
-			public const int ibShare = 2131099674;
+			public const int frmTuraChildContainer = 2131099674;
 			
 			// aapt resource value: 0x7F06001B
-			public const int ibtnFotoPrethodna = 2131099675;
+			public const int ibShare = 2131099675;
 			
 			// aapt resource value: 0x7F06001C
-			public const int ibtnFotoSledeca = 2131099676;
+			public const int ibtnFotoPrethodna = 2131099676;
 			
 			// aapt resource value: 0x7F06001D
-			public const int ibtnKvizSledeci = 2131099677;
+			public const int ibtnFotoSledeca = 2131099677;
 			
 			// aapt resource value: 0x7F06001E
-			public const int ibtnPlayPause = 2131099678;
+			public const int ibtnKvizSledeci = 2131099678;
 			
 			// aapt resource value: 0x7F06001F
-			public const int ibtnSkeniranjeTorch = 2131099679;
+			public const int ibtnPlayPause = 2131099679;
 			
 			// aapt resource value: 0x7F060020
-			public const int ibtnTuraPrethodna = 2131099680;
+			public const int ibtnSkeniranjeTorch = 2131099680;
 			
 			// aapt resource value: 0x7F060021
-			public const int ibtnTuraSledeca = 2131099681;
+			public const int ibtnTuraPrethodna = 2131099681;
 			
 			// aapt resource value: 0x7F060022
-			public const int ibtnTureItemShare = 2131099682;
+			public const int ibtnTuraSledeca = 2131099682;
 			
 			// aapt resource value: 0x7F060023
-			public const int imgKviz = 2131099683;
+			public const int ibtnTureItemShare = 2131099683;
 			
 			// aapt resource value: 0x7F060024
-			public const int imgListaItem = 2131099684;
+			public const int imgKviz = 2131099684;
 			
 			// aapt resource value: 0x7F060025
-			public const int imgObjekat = 2131099685;
+			public const int imgListaItem = 2131099685;
 			
 			// aapt resource value: 0x7F060026
-			public const int imgPocetna = 2131099686;
+			public const int imgObjekat = 2131099686;
 			
 			// aapt resource value: 0x7F060027
-			public const int imgTuraLista = 2131099687;
+			public const int imgPocetna = 2131099687;
 			
 			// aapt resource value: 0x7F060028
-			public const int imgTureItem = 2131099688;
+			public const int imgTuraLista = 2131099688;
 			
 			// aapt resource value: 0x7F060029
-			public const int ivKvizFoto = 2131099689;
+			public const int imgTureItem = 2131099689;
 			
 			// aapt resource value: 0x7F06002A
-			public const int ivObjFoto = 2131099690;
+			public const int ivKvizFoto = 2131099690;
 			
 			// aapt resource value: 0x7F06002B
-			public const int linGreska = 2131099691;
+			public const int ivObjFoto = 2131099691;
 			
 			// aapt resource value: 0x7F06002C
-			public const int linLayoutGreska = 2131099692;
+			public const int linGreska = 2131099692;
 			
 			// aapt resource value: 0x7F06002D
-			public const int linListaItem = 2131099693;
+			public const int linLayoutGreska = 2131099693;
 			
 			// aapt resource value: 0x7F06002E
-			public const int linObjekatPlayer = 2131099694;
+			public const int linListaItem = 2131099694;
 			
 			// aapt resource value: 0x7F06002F
-			public const int linProgressRound = 2131099695;
+			public const int linObjekatPlayer = 2131099695;
 			
 			// aapt resource value: 0x7F060030
-			public const int lstTuraLista = 2131099696;
+			public const int linProgressRound = 2131099696;
 			
 			// aapt resource value: 0x7F060031
-			public const int menuIzlozba = 2131099697;
+			public const int lstTuraLista = 2131099697;
 			
 			// aapt resource value: 0x7F060032
-			public const int menuKvizovi = 2131099698;
+			public const int menuIzlozba = 2131099698;
 			
 			// aapt resource value: 0x7F060033
-			public const int menuMapa = 2131099699;
+			public const int menuKvizovi = 2131099699;
 			
 			// aapt resource value: 0x7F060034
-			public const int menuPocetna = 2131099700;
+			public const int menuMapa = 2131099700;
 			
 			// aapt resource value: 0x7F060035
-			public const int menuPodesavanja = 2131099701;
+			public const int menuPocetna = 2131099701;
 			
 			// aapt resource value: 0x7F060036
-			public const int menuSkeniranje = 2131099702;
+			public const int menuPodesavanja = 2131099702;
 			
 			// aapt resource value: 0x7F060037
-			public const int menuTure = 2131099703;
+			public const int menuSkeniranje = 2131099703;
 			
 			// aapt resource value: 0x7F060038
-			public const int navigationView = 2131099704;
+			public const int menuTure = 2131099704;
 			
 			// aapt resource value: 0x7F060039
-			public const int phtFoto = 2131099705;
+			public const int navigationView = 2131099705;
 			
 			// aapt resource value: 0x7F06003A
-			public const int phtMapa = 2131099706;
+			public const int phtFoto = 2131099706;
 			
 			// aapt resource value: 0x7F06003B
-			public const int phtMapaOverlay = 2131099707;
+			public const int phtMapa = 2131099707;
 			
 			// aapt resource value: 0x7F06003C
-			public const int rclLista = 2131099708;
+			public const int phtMapaOverlay = 2131099708;
 			
 			// aapt resource value: 0x7F06003D
-			public const int rclTuraLista = 2131099709;
+			public const int rclLista = 2131099709;
 			
 			// aapt resource value: 0x7F06003E
-			public const int rclTure = 2131099710;
+			public const int rclTuraLista = 2131099710;
 			
 			// aapt resource value: 0x7F06003F
-			public const int relMapa = 2131099711;
+			public const int rclTure = 2131099711;
 			
 			// aapt resource value: 0x7F060040
-			public const int skbAudio = 2131099712;
+			public const int relMapa = 2131099712;
 			
 			// aapt resource value: 0x7F060041
-			public const int tvCena = 2131099713;
+			public const int skbAudio = 2131099713;
 			
 			// aapt resource value: 0x7F060042
-			public const int tvKvizNaziv = 2131099714;
+			public const int tvCena = 2131099714;
 			
 			// aapt resource value: 0x7F060043
-			public const int tvObjNaziv = 2131099715;
+			public const int tvKvizNaziv = 2131099715;
 			
 			// aapt resource value: 0x7F060044
-			public const int tvOpis = 2131099716;
+			public const int tvObjNaziv = 2131099716;
 			
 			// aapt resource value: 0x7F060045
-			public const int tvTuraDetalji = 2131099717;
+			public const int tvOpis = 2131099717;
 			
 			// aapt resource value: 0x7F060046
-			public const int txtFoto = 2131099718;
+			public const int tvTuraDetalji = 2131099718;
 			
 			// aapt resource value: 0x7F060047
-			public const int txtFotoPozicija = 2131099719;
+			public const int txtFoto = 2131099719;
 			
 			// aapt resource value: 0x7F060048
-			public const int txtKvizKomentar = 2131099720;
+			public const int txtFotoPozicija = 2131099720;
 			
 			// aapt resource value: 0x7F060049
-			public const int txtKvizPitanje = 2131099721;
+			public const int txtKvizKomentar = 2131099721;
 			
 			// aapt resource value: 0x7F06004A
-			public const int txtLista = 2131099722;
+			public const int txtKvizPitanje = 2131099722;
 			
 			// aapt resource value: 0x7F06004B
-			public const int txtListaItem = 2131099723;
+			public const int txtLista = 2131099723;
 			
 			// aapt resource value: 0x7F06004C
-			public const int txtListaItem2 = 2131099724;
+			public const int txtListaItem = 2131099724;
 			
 			// aapt resource value: 0x7F06004D
-			public const int txtObjekatKolekcija = 2131099725;
+			public const int txtListaItem2 = 2131099725;
 			
 			// aapt resource value: 0x7F06004E
-			public const int txtObjekatNaziv = 2131099726;
+			public const int txtObjekatKolekcija = 2131099726;
 			
 			// aapt resource value: 0x7F06004F
-			public const int txtObjekatOpis = 2131099727;
+			public const int txtObjekatNaziv = 2131099727;
 			
 			// aapt resource value: 0x7F060050
-			public const int txtObjekatOznaka = 2131099728;
+			public const int txtObjekatOpis = 2131099728;
 			
 			// aapt resource value: 0x7F060051
-			public const int txtObjekatProstor = 2131099729;
+			public const int txtObjekatOznaka = 2131099729;
 			
 			// aapt resource value: 0x7F060052
-			public const int txtPocetna = 2131099730;
+			public const int txtObjekatProstor = 2131099730;
 			
 			// aapt resource value: 0x7F060053
-			public const int txtPretraga = 2131099731;
+			public const int txtPocetna = 2131099731;
 			
 			// aapt resource value: 0x7F060054
-			public const int txtTrajanjeTotal = 2131099732;
+			public const int txtPretraga = 2131099732;
 			
 			// aapt resource value: 0x7F060055
-			public const int txtTrajanjeTrenutno = 2131099733;
+			public const int txtTrajanjeTotal = 2131099733;
 			
 			// aapt resource value: 0x7F060056
-			public const int txtTranzicija = 2131099734;
+			public const int txtTrajanjeTrenutno = 2131099734;
 			
 			// aapt resource value: 0x7F060057
-			public const int txtTuraLista = 2131099735;
+			public const int txtTranzicija = 2131099735;
 			
 			// aapt resource value: 0x7F060058
-			public const int txtTuraPozicija = 2131099736;
+			public const int txtTuraLista = 2131099736;
 			
 			// aapt resource value: 0x7F060059
-			public const int txtTureItemCena = 2131099737;
+			public const int txtTuraPozicija = 2131099737;
 			
 			// aapt resource value: 0x7F06005A
-			public const int txtTureItemNaziv = 2131099738;
+			public const int txtTureItemCena = 2131099738;
 			
 			// aapt resource value: 0x7F06005B
-			public const int txtTureItemPodnaslov = 2131099739;
+			public const int txtTureItemNaziv = 2131099739;
 			
 			// aapt resource value: 0x7F06005C
-			public const int videoView = 2131099740;
+			public const int txtTureItemPodnaslov = 2131099740;
+			
+			// aapt resource value: 0x7F06005D
+			public const int videoView = 2131099741;
 			
 			static Id()
 			{
