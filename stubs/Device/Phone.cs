@@ -95,7 +95,7 @@ namespace Device
                 case "beacon":
                     byte[][] uid = rest.Split(' ').Select(Convert.FromHexString).ToArray();
                     byte[] advertisement = new byte[] { 2, 0x01, 0x06, 3, 0x03, 0xAA, 0xFE, (byte)(uid[0].Length + uid[1].Length + 7), 0x16, 0xAA, 0xFE, 0x00, 0xEE }.Concat(uid[0]).Concat(uid[1]).Concat(new byte[2]).ToArray();
-                    Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BluetoothLeScanner?.Deliver(advertisement, BitConverter.ToString(uid[1]).Replace('-', ':'), -60);
+                    Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BluetoothLeScanner?.Deliver(advertisement, BitConverter.ToString(uid[1]).Replace('-', ':'));
                     break;
                 case "bluetooth":
                     _ = rest == "on" ? Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable() : Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Disable();

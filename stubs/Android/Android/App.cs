@@ -66,22 +66,6 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnStart()
-        {
-        }
-
-        protected virtual void OnResume()
-        {
-        }
-
-        protected virtual void OnPause()
-        {
-        }
-
-        protected virtual void OnStop()
-        {
-        }
-
         protected virtual void OnDestroy()
         {
         }
@@ -142,25 +126,21 @@ namespace Android.App
 
         internal virtual void PerformStart()
         {
-            OnStart();
             LifecycleState = State.Started;
         }
 
         internal virtual void PerformResume()
         {
-            OnResume();
             LifecycleState = State.Resumed;
         }
 
         internal virtual void PerformPause()
         {
-            OnPause();
             LifecycleState = State.Started;
         }
 
         internal virtual void PerformStop()
         {
-            OnStop();
             LifecycleState = State.Created;
         }
 

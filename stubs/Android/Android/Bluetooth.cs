@@ -122,18 +122,15 @@ namespace Android.Bluetooth.LE
 
     public sealed partial class ScanResult : Java.Lang.Object
     {
-        internal ScanResult(BluetoothDevice device, ScanRecord scanRecord, int rssi)
+        internal ScanResult(BluetoothDevice device, ScanRecord scanRecord)
         {
             Device = device;
             ScanRecord = scanRecord;
-            Rssi = rssi;
         }
 
         public BluetoothDevice Device { get; }
 
         public ScanRecord ScanRecord { get; }
-
-        public int Rssi { get; }
     }
 
     public sealed partial class BluetoothLeScanner : Java.Lang.Object
@@ -174,9 +171,9 @@ namespace Android.Bluetooth.LE
         /// <summary>
         /// Stand-in only: an advertisement heard by the radio; every running scan gets it on the main thread.
         /// </summary>
-        public void Deliver(byte[] scanRecord, string address, int rssi)
+        public void Deliver(byte[] scanRecord, string address)
         {
-            var result = new ScanResult(new BluetoothDevice(address), new ScanRecord(scanRecord), rssi);
+            var result = new ScanResult(new BluetoothDevice(address), new ScanRecord(scanRecord));
             List<ScanCallback> running;
             lock (callbacks)
             {

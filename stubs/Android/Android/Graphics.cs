@@ -246,27 +246,13 @@ namespace Android.Graphics.Drawables
         }
     }
 
-    public partial class ColorDrawable : Drawable
-    {
-        public ColorDrawable(Color color)
-        {
-            Color = color;
-            Source = color.ToString();
-        }
-
-        public Color Color { get; private set; }
-    }
-
     /// <summary>Stand-in only: the drawable got from a resource id (the placeholder files carry no image); keeps the resource name.</summary>
     public partial class ResourceDrawable : Drawable
     {
         public ResourceDrawable(int resId)
         {
-            ResId = resId;
             Source = "@drawable/" + (Android.Runtime.ResourceTable.GetName(resId) ?? resId.ToString());
         }
-
-        public int ResId { get; private set; }
     }
 }
 

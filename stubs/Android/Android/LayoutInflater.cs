@@ -102,10 +102,6 @@ namespace Android.Views
             {
                 ((TextView)view).Text = Text(Context, value);
             }
-            if ((value = Attr(element, "hint")) != null && view is TextView)
-            {
-                ((TextView)view).Hint = Text(Context, value);
-            }
             ImeAction action;
             if ((value = Attr(element, "imeOptions")) != null && view is TextView && Enum.TryParse(value.Replace("action", string.Empty), true, out action))
             {

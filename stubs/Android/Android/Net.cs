@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (Android.Net): Uri with Parse/FromFile, its parts and Uri.Builder.
+// Stand-in for Mono.Android (Android.Net): Uri with Parse, its parts and Uri.Builder.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +12,6 @@ namespace Android.Net
         public static Uri Parse(string uriString)
         {
             return new StringUri(uriString);
-        }
-
-        public static Uri FromFile(Java.IO.File file)
-        {
-            return new Builder().Scheme("file").Authority(string.Empty).Path(file.AbsolutePath).Build();
         }
 
         public static string Decode(string s)

@@ -23,16 +23,6 @@ namespace Android.Text
             this.text = text ?? string.Empty;
         }
 
-        public int Length()
-        {
-            return text.Length;
-        }
-
-        public char CharAt(int index)
-        {
-            return text[index];
-        }
-
         public override string ToString()
         {
             return text;

@@ -255,10 +255,6 @@ namespace Android.Views
 
     public partial interface IMenu
     {
-        int Size();
-
-        IMenuItem GetItem(int index);
-
         IMenuItem FindItem(int id);
     }
 
@@ -266,16 +262,6 @@ namespace Android.Views
     public partial class MenuBuilder : Java.Lang.Object, IMenu
     {
         internal readonly List<MenuItemImpl> items = new List<MenuItemImpl>();
-
-        public int Size()
-        {
-            return items.Count;
-        }
-
-        public IMenuItem GetItem(int index)
-        {
-            return items[index];
-        }
 
         public IMenuItem FindItem(int id)
         {
@@ -369,10 +355,6 @@ namespace Android.Views
                 }
             }
         }
-    }
-
-    public partial class KeyEvent : Java.Lang.Object
-    {
     }
 }
 

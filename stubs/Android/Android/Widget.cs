@@ -11,7 +11,6 @@ namespace Android.Widget
     public partial class TextView : View
     {
         string text = string.Empty;
-        Java.Lang.ICharSequence textFormatted;
         Drawable[] compoundDrawables = new Drawable[4];
 
         public TextView(Context context) : base(context)
@@ -26,11 +25,8 @@ namespace Android.Widget
             set
             {
                 text = value ?? string.Empty;
-                textFormatted = null;
             }
         }
-
-        public string Hint { get; set; }
 
         public ImeAction ImeOptions { get; set; }
 
@@ -39,7 +35,6 @@ namespace Android.Widget
         public void SetText(Java.Lang.ICharSequence text, BufferType type)
         {
             this.text = text?.ToString() ?? string.Empty;
-            textFormatted = text;
         }
 
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
@@ -59,7 +54,7 @@ namespace Android.Widget
 
         public void OnEditorAction(ImeAction actionCode)
         {
-            EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode, null));
+            EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode));
         }
 
         public enum BufferType
@@ -71,18 +66,15 @@ namespace Android.Widget
 
         public partial class EditorActionEventArgs : EventArgs
         {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
+            public EditorActionEventArgs(bool handled, ImeAction actionId)
             {
                 Handled = handled;
                 ActionId = actionId;
-                Event = e;
             }
 
             public bool Handled { get; set; }
 
             public ImeAction ActionId { get; private set; }
-
-            public KeyEvent Event { get; private set; }
         }
     }
 
@@ -211,13 +203,6 @@ namespace Android.Widget
         }
     }
 
-    public partial class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-    }
-
     public partial class ProgressBar : View
     {
         int progress;
@@ -233,32 +218,14 @@ namespace Android.Widget
             set
             {
                 max = Math.Max(0, value);
-                if (progress > max)
-                {
-                    SetProgress(max, false);
-                }
+                progress = Math.Min(progress, max);
             }
         }
 
         public virtual int Progress
         {
             get { return progress; }
-            set { SetProgress(value, false); }
-        }
-
-        internal void SetProgress(int value, bool fromUser)
-        {
-            value = Math.Max(0, Math.Min(max, value));
-            if (value == progress)
-            {
-                return;
-            }
-            progress = value;
-            OnProgressRefresh(fromUser);
-        }
-
-        internal virtual void OnProgressRefresh(bool fromUser)
-        {
+            set { progress = Math.Max(0, Math.Min(max, value)); }
         }
     }
 
@@ -268,8 +235,6 @@ namespace Android.Widget
         {
         }
 
-        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-
         public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
 
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
@@ -278,29 +243,8 @@ namespace Android.Widget
         public void Drag(int progress)
         {
             StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
-            SetProgress(progress, true);
+            Progress = progress;
             StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-        }
-
-        internal override void OnProgressRefresh(bool fromUser)
-        {
-            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
-        }
-
-        public partial class ProgressChangedEventArgs : EventArgs
-        {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-
-            public SeekBar SeekBar { get; private set; }
-
-            public int Progress { get; private set; }
-
-            public bool FromUser { get; private set; }
         }
 
         public partial class StartTrackingTouchEventArgs : EventArgs
@@ -324,58 +268,21 @@ namespace Android.Widget
         }
     }
 
-    public partial interface IListAdapter
+    public abstract partial class BaseAdapter<T> : Java.Lang.Object
     {
-        int Count { get; }
+        public abstract T this[int position] { get; }
 
-        Java.Lang.Object GetItem(int position);
-
-        long GetItemId(int position);
-
-        View GetView(int position, View convertView, ViewGroup parent);
-    }
-
-    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter
-    {
         public abstract int Count { get; }
-
-        public abstract Java.Lang.Object GetItem(int position);
 
         public abstract long GetItemId(int position);
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
     }
 
-    public abstract partial class BaseAdapter<T> : BaseAdapter
-    {
-        public abstract T this[int position] { get; }
-
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return (object)this[position] as Java.Lang.Object;
-        }
-    }
-
     public partial class ListView : ViewGroup
     {
-        IListAdapter adapter;
-
         public ListView(Context context) : base(context)
         {
-        }
-
-        public IListAdapter Adapter
-        {
-            get { return adapter; }
-            set
-            {
-                adapter = value;
-                RemoveAllViews();
-                for (int i = 0; i < (adapter?.Count ?? 0); i++)
-                {
-                    AddView(adapter.GetView(i, null, this));
-                }
-            }
         }
     }
 

@@ -31,10 +31,7 @@ namespace Com.Bumptech.Glide.Load.Engine
     {
         public GlideException(string message, Exception cause) : base(message + (cause == null ? string.Empty : ": " + cause.Message))
         {
-            Cause = cause;
         }
-
-        public Exception Cause { get; private set; }
     }
 }
 

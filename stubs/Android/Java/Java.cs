@@ -30,10 +30,6 @@ namespace Java.Lang
 
     public partial interface ICharSequence : IJavaObject
     {
-        int Length();
-
-        char CharAt(int index);
-
         string ToString();
     }
 
@@ -46,16 +42,6 @@ namespace Java.Lang
             this.value = value ?? string.Empty;
         }
 
-        public int Length()
-        {
-            return value.Length;
-        }
-
-        public char CharAt(int index)
-        {
-            return value[index];
-        }
-
         public override string ToString()
         {
             return value;
@@ -64,25 +50,13 @@ namespace Java.Lang
 
     public partial class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
         public Throwable(string message) : base(message)
-        {
-        }
-
-        public Throwable(string message, System.Exception cause) : base(message, cause)
         {
         }
     }
 
     public partial class Exception : Throwable
     {
-        public Exception()
-        {
-        }
-
         public Exception(string message) : base(message)
         {
         }
@@ -90,10 +64,6 @@ namespace Java.Lang
 
     public partial class RuntimeException : Exception
     {
-        public RuntimeException()
-        {
-        }
-
         public RuntimeException(string message) : base(message)
         {
         }
@@ -124,11 +94,6 @@ namespace Java.IO
         }
 
         public string Path { get; }
-
-        public string AbsolutePath
-        {
-            get { return System.IO.Path.GetFullPath(Path); }
-        }
 
         public override string ToString()
         {
@@ -197,11 +162,5 @@ namespace Java.Interop
     [AttributeUsage(AttributeTargets.Method)]
     public partial class ExportAttribute : Attribute
     {
-        public ExportAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 }

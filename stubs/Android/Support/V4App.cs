@@ -120,18 +120,6 @@ namespace Android.Support.V4.App
             return null;
         }
 
-        public virtual void OnViewCreated(Android.Views.View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnStart()
-        {
-        }
-
         public virtual void OnResume()
         {
         }
@@ -141,10 +129,6 @@ namespace Android.Support.V4.App
         }
 
         public virtual void OnStop()
-        {
-        }
-
-        public virtual void OnDestroyView()
         {
         }
 
@@ -580,14 +564,11 @@ namespace Android.Support.V4.App
                         {
                             f.container = container;
                             container?.AddView(view);
-                            f.OnViewCreated(view, null);
                         }
-                        f.OnActivityCreated(null);
                         f.state = Fragment.ActivityCreated;
                         f.ChildManagerIfAny?.DispatchState(Fragment.ActivityCreated);
                         break;
                     case Fragment.ActivityCreated:
-                        f.OnStart();
                         f.state = Fragment.Started;
                         f.ChildManagerIfAny?.DispatchState(Fragment.Started);
                         break;
@@ -614,7 +595,6 @@ namespace Android.Support.V4.App
                         break;
                     case Fragment.ActivityCreated:
                         f.ChildManagerIfAny?.DispatchState(Fragment.Created);
-                        f.OnDestroyView();
                         if (f.View != null)
                         {
                             f.container?.RemoveView(f.View);

@@ -48,10 +48,6 @@ namespace UniversalBeacon.Library.Core.AdTypes
     {
         public ulong BluetoothAddress { get; set; }
 
-        public short RawSignalStrengthInDBm { get; set; }
-
-        public DateTimeOffset Timestamp { get; set; }
-
         public BLEAdvertisement Advertisement { get; set; }
     }
 

@@ -41,8 +41,6 @@ namespace UniversalBeacon.Library
             BLEAdvertisementPacket packet = new BLEAdvertisementPacket
             {
                 BluetoothAddress = ulong.Parse(result.Device.Address.Replace(":", string.Empty), NumberStyles.HexNumber),
-                RawSignalStrengthInDBm = (short)result.Rssi,
-                Timestamp = DateTimeOffset.Now,
                 Advertisement = new BLEAdvertisement { DataSections = BLEAdvertisementDataSection.Parse(result.ScanRecord.GetBytes()) }
             };
             AdvertisementPacketReceived?.Invoke(this, new BLEAdvertisementPacketArgs(packet));

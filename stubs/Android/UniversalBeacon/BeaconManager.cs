@@ -28,7 +28,7 @@ namespace UniversalBeacon.Library.Core.Interfaces
 
         public event EventHandler<Beacon> BeaconAdded;
 
-        public BeaconManager(IBluetoothPacketProvider provider, Action<Action> invokeAction = null)
+        public BeaconManager(IBluetoothPacketProvider provider, Action<Action> invokeAction)
         {
             this.provider = provider;
             this.invokeAction = invokeAction;
@@ -47,14 +47,7 @@ namespace UniversalBeacon.Library.Core.Interfaces
 
         private void Provider_AdvertisementPacketReceived(object sender, BLEAdvertisementPacketArgs e)
         {
-            if (invokeAction != null)
-            {
-                invokeAction(() => ReceivePacket(e.Data));
-            }
-            else
-            {
-                ReceivePacket(e.Data);
-            }
+            invokeAction(() => ReceivePacket(e.Data));
         }
 
         public void ReceivePacket(BLEAdvertisementPacket packet)

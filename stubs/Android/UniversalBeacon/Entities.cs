@@ -1,9 +1,7 @@
 // Replacement for the UniversalBeacon library (UniversalBeacon.Library.Core.Entities, .Enums): beacons and their Eddystone-UID frames.
-using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using UniversalBeacon.Library.Core.AdTypes;
-using UniversalBeacon.Library.Core.Enums;
 using UniversalBeacon.Library.Core.Parsing.DataSection;
 
 namespace UniversalBeacon.Library.Core.Enums
@@ -19,12 +17,6 @@ namespace UniversalBeacon.Library.Core.Entities
 {
     public abstract partial class BeaconFrameBase
     {
-        public byte[] Payload { get; protected set; }
-
-        protected BeaconFrameBase(byte[] payload)
-        {
-            Payload = payload;
-        }
     }
 
     /// <summary>
@@ -34,32 +26,20 @@ namespace UniversalBeacon.Library.Core.Entities
     {
         public const byte FrameType = 0x00;
 
-        public sbyte RangingData { get; private set; }
-
-        public byte[] NamespaceId { get; private set; }
-
         public byte[] InstanceId { get; private set; }
 
         /// <param name="payload">Service data without the 16-bit UUID: frame type, tx power, namespace, instance.</param>
-        public UidEddystoneFrame(byte[] payload) : base(payload)
+        public UidEddystoneFrame(byte[] payload)
         {
-            RangingData = (sbyte)payload[1];
-            NamespaceId = payload.Skip(2).Take(10).ToArray();
             InstanceId = payload.Skip(12).Take(6).ToArray();
         }
     }
 
     public partial class Beacon
     {
-        public BeaconTypeEnum BeaconType { get; private set; } = BeaconTypeEnum.Unknown;
-
         public ObservableCollection<BeaconFrameBase> BeaconFrames { get; } = new ObservableCollection<BeaconFrameBase>();
 
         public ulong BluetoothAddress { get; private set; }
-
-        public short Rssi { get; private set; }
-
-        public DateTimeOffset Timestamp { get; private set; }
 
         public Beacon(BLEAdvertisementPacket packet)
         {
@@ -72,9 +52,6 @@ namespace UniversalBeacon.Library.Core.Entities
         /// </summary>
         public void UpdateBeacon(BLEAdvertisementPacket packet)
         {
-            Rssi = packet.RawSignalStrengthInDBm;
-            Timestamp = packet.Timestamp;
-
             foreach (BLEAdvertisementDataSection section in packet.Advertisement.DataSections)
             {
                 if (section.DataType != BLEAdvertisementDataSection.ServiceData16BitUuids || section.Data.Length < 3
@@ -83,7 +60,6 @@ namespace UniversalBeacon.Library.Core.Entities
                     continue;
                 }
 
-                BeaconType = BeaconTypeEnum.Eddystone;
                 byte[] payload = section.Data.Skip(2).ToArray();
                 if (payload[0] == UidEddystoneFrame.FrameType && payload.Length >= 18)
                 {

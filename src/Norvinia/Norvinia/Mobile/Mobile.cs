@@ -20,84 +20,84 @@ namespace Norvinia.Mobile
 
         public string Url { get; set; }
 
-        public event UstanovaCompletedEventHandler UstanovaCompleted;
+        public event EventHandler<UstanovaCompletedEventArgs> UstanovaCompleted;
 
         public void UstanovaAsync(string hash, int verzija, string ustanova, string jezik, object userState)
         {
             InvokeAsync("Ustanova", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("jezik", jezik) }, (rezultat, greska) => UstanovaCompleted?.Invoke(this, new UstanovaCompletedEventArgs(rezultat, greska, userState)), userState);
         }
 
-        public event PretragaCompletedEventHandler PretragaCompleted;
+        public event EventHandler<PretragaCompletedEventArgs> PretragaCompleted;
 
         public void PretragaAsync(string hash, int verzija, string ustanova, NivoPublikacije nivoPublikacije, string pretraga, string jezik)
         {
             InvokeAsync("Pretraga", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("nivoPublikacije", nivoPublikacije), ("pretraga", pretraga), ("jezik", jezik) }, (rezultat, greska) => PretragaCompleted?.Invoke(this, new PretragaCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event EksponatiObjekatCompletedEventHandler EksponatiObjekatCompleted;
+        public event EventHandler<EksponatiObjekatCompletedEventArgs> EksponatiObjekatCompleted;
 
         public void EksponatiObjekatAsync(string hash, int verzija, string ustanova, ObjekatTip objekatTip, NivoPublikacije nivoPublikacije, int idObjekat, string jezik, object userState)
         {
             InvokeAsync("EksponatiObjekat", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("objekatTip", objekatTip), ("nivoPublikacije", nivoPublikacije), ("idObjekat", idObjekat), ("jezik", jezik) }, (rezultat, greska) => EksponatiObjekatCompleted?.Invoke(this, new EksponatiObjekatCompletedEventArgs(rezultat, greska, userState)), userState);
         }
 
-        public event TureCompletedEventHandler TureCompleted;
+        public event EventHandler<TureCompletedEventArgs> TureCompleted;
 
         public void TureAsync(string hash, int verzija, string ustanova, string jezik)
         {
             InvokeAsync("Ture", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("jezik", jezik) }, (rezultat, greska) => TureCompleted?.Invoke(this, new TureCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event IzlozbeCompletedEventHandler IzlozbeCompleted;
+        public event EventHandler<IzlozbeCompletedEventArgs> IzlozbeCompleted;
 
         public void IzlozbeAsync(string hash, int verzija, string ustanova, string jezik)
         {
             InvokeAsync("Izlozbe", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("jezik", jezik) }, (rezultat, greska) => IzlozbeCompleted?.Invoke(this, new IzlozbeCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event KvizoviCompletedEventHandler KvizoviCompleted;
+        public event EventHandler<KvizoviCompletedEventArgs> KvizoviCompleted;
 
         public void KvizoviAsync(string hash, int verzija, string ustanova, string jezik)
         {
             InvokeAsync("Kvizovi", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("jezik", jezik) }, (rezultat, greska) => KvizoviCompleted?.Invoke(this, new KvizoviCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event TuraCompletedEventHandler TuraCompleted;
+        public event EventHandler<TuraCompletedEventArgs> TuraCompleted;
 
         public void TuraAsync(string hash, int verzija, int[] eksponatiId, string jezik)
         {
             InvokeAsync("Tura", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("eksponatiId", eksponatiId), ("jezik", jezik) }, (rezultat, greska) => TuraCompleted?.Invoke(this, new TuraCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event IzlozbaCompletedEventHandler IzlozbaCompleted;
+        public event EventHandler<IzlozbaCompletedEventArgs> IzlozbaCompleted;
 
         public void IzlozbaAsync(string hash, int idIzlozbe, string jezik)
         {
             InvokeAsync("Izlozba", new (string, object)[] { ("hash", hash), ("idIzlozbe", idIzlozbe), ("jezik", jezik) }, (rezultat, greska) => IzlozbaCompleted?.Invoke(this, new IzlozbaCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event KvizCompletedEventHandler KvizCompleted;
+        public event EventHandler<KvizCompletedEventArgs> KvizCompleted;
 
         public void KvizAsync(string tura, int idStavke, string jezik, object state)
         {
             InvokeAsync("Kviz", new (string, object)[] { ("tura", tura), ("idStavke", idStavke), ("jezik", jezik) }, (rezultat, greska) => KvizCompleted?.Invoke(this, new KvizCompletedEventArgs(rezultat, greska, state)), state);
         }
 
-        public event FotoGalerijaCompletedEventHandler FotoGalerijaCompleted;
+        public event EventHandler<FotoGalerijaCompletedEventArgs> FotoGalerijaCompleted;
 
         public void FotoGalerijaAsync(string hash, int idObjekat, string jezik, object userState)
         {
             InvokeAsync("FotoGalerija", new (string, object)[] { ("hash", hash), ("idObjekat", idObjekat), ("jezik", jezik) }, (rezultat, greska) => FotoGalerijaCompleted?.Invoke(this, new FotoGalerijaCompletedEventArgs(rezultat, greska, userState)), userState);
         }
 
-        public event ObjekatCompletedEventHandler ObjekatCompleted;
+        public event EventHandler<ObjekatCompletedEventArgs> ObjekatCompleted;
 
         public void ObjekatAsync(string hash, int verzija, string ustanova, Izvor izvor, ObjekatTip objekatTip, NivoPublikacije nivoPublikacije, int idObjekat, int idStavkeTure, string jezik)
         {
             InvokeAsync("Objekat", new (string, object)[] { ("hash", hash), ("verzija", verzija), ("ustanova", ustanova), ("izvor", izvor), ("objekatTip", objekatTip), ("nivoPublikacije", nivoPublikacije), ("idObjekat", idObjekat), ("idStavkeTure", idStavkeTure), ("jezik", jezik) }, (rezultat, greska) => ObjekatCompleted?.Invoke(this, new ObjekatCompletedEventArgs(rezultat, greska, null)), null);
         }
 
-        public event MapaV2CompletedEventHandler MapaV2Completed;
+        public event EventHandler<MapaV2CompletedEventArgs> MapaV2Completed;
 
         public void MapaV2Async(string hash, int verzija, string ustanova, NivoPublikacije nivoPublikacije, ObjekatId[] objektiId, string jezik)
         {
@@ -188,35 +188,14 @@ namespace Norvinia.Mobile
         public int Id { get; set; }
     }
 
-    public delegate void UstanovaCompletedEventHandler(object sender, UstanovaCompletedEventArgs e);
-
-    public delegate void PretragaCompletedEventHandler(object sender, PretragaCompletedEventArgs e);
-
-    public delegate void EksponatiObjekatCompletedEventHandler(object sender, EksponatiObjekatCompletedEventArgs e);
-
-    public delegate void TureCompletedEventHandler(object sender, TureCompletedEventArgs e);
-
-    public delegate void IzlozbeCompletedEventHandler(object sender, IzlozbeCompletedEventArgs e);
-
-    public delegate void KvizoviCompletedEventHandler(object sender, KvizoviCompletedEventArgs e);
-
-    public delegate void TuraCompletedEventHandler(object sender, TuraCompletedEventArgs e);
-
-    public delegate void IzlozbaCompletedEventHandler(object sender, IzlozbaCompletedEventArgs e);
-
-    public delegate void KvizCompletedEventHandler(object sender, KvizCompletedEventArgs e);
-
-    public delegate void FotoGalerijaCompletedEventHandler(object sender, FotoGalerijaCompletedEventArgs e);
-
-    public delegate void ObjekatCompletedEventHandler(object sender, ObjekatCompletedEventArgs e);
-
-    public delegate void MapaV2CompletedEventHandler(object sender, MapaV2CompletedEventArgs e);
-
-    public partial class UstanovaCompletedEventArgs : AsyncCompletedEventArgs
+    /// <summary>
+    /// Završetak poziva koji vraća DataSet.
+    /// </summary>
+    public partial class DataSetCompletedEventArgs : AsyncCompletedEventArgs
     {
         private readonly DataSet result;
 
-        internal UstanovaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal DataSetCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
         {
             this.result = result;
         }
@@ -231,212 +210,87 @@ namespace Norvinia.Mobile
         }
     }
 
-    public partial class PretragaCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class UstanovaCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal PretragaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal UstanovaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class EksponatiObjekatCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class PretragaCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal EksponatiObjekatCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal PretragaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class TureCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class EksponatiObjekatCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal TureCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal EksponatiObjekatCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class IzlozbeCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class TureCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal IzlozbeCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal TureCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class KvizoviCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class IzlozbeCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal KvizoviCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal IzlozbeCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class TuraCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class KvizoviCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal TuraCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal KvizoviCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class IzlozbaCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class TuraCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal IzlozbaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal TuraCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class KvizCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class IzlozbaCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal KvizCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal IzlozbaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class FotoGalerijaCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class KvizCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal FotoGalerijaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal KvizCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class ObjekatCompletedEventArgs : AsyncCompletedEventArgs
+    public partial class FotoGalerijaCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal ObjekatCompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal FotoGalerijaCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
-        }
-
-        public DataSet Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 
-    public partial class MapaV2CompletedEventArgs : AsyncCompletedEventArgs
+    public partial class ObjekatCompletedEventArgs : DataSetCompletedEventArgs
     {
-        private readonly DataSet result;
-
-        internal MapaV2CompletedEventArgs(DataSet result, Exception exception, object userState) : base(exception, false, userState)
+        internal ObjekatCompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            this.result = result;
         }
+    }
 
-        public DataSet Result
+    public partial class MapaV2CompletedEventArgs : DataSetCompletedEventArgs
+    {
+        internal MapaV2CompletedEventArgs(DataSet result, Exception exception, object userState) : base(result, exception, userState)
         {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return result;
-            }
         }
     }
 }
