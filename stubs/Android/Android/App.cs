@@ -36,6 +36,7 @@ namespace Android.App
             Destroyed
         }
 
+        readonly int process = DeviceHost.Process;
         View contentView;
         bool finishing;
 
@@ -106,7 +107,8 @@ namespace Android.App
             {
                 action();
             }
-            else
+            // An activity of an earlier start belongs to a process that has ended: its work is not run.
+            else if (process == DeviceHost.Process)
             {
                 Looper.Post(action);
             }

@@ -44,6 +44,9 @@ namespace Android.App
 
         public static string DataDir { get; private set; }
 
+        /// <summary>Counts the starts: each is a new process of the app.</summary>
+        internal static int Process { get; private set; }
+
         /// <summary>The package of AndroidManifest.xml next to the app.</summary>
         internal static string PackageName
         {
@@ -70,6 +73,7 @@ namespace Android.App
         /// </summary>
         public static void Start(Assembly app, string dataDir)
         {
+            Process++;
             Activities.Clear();
             ExternalIntents.Clear();
             Toasts.Clear();
