@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Android.App;
+using Android.Views;
+using Android.Widget;
 using Device;
 using Xunit;
 
@@ -23,6 +28,11 @@ namespace Norvinia.Tests
             Assert.Contains("txtTureItemNaziv: \"Antičko nasleđe\"", screen);
             Assert.Contains("txtTureItemPodnaslov: \"(3)\"", screen);
             Assert.DoesNotContain("txtTureItemCena", screen);
+            // Trying again after an error loads the exhibition once more.
+            phone.Run("tap crdTureItem");
+            DeviceHost.TopActivity.FindViewById<Button>(Resource.Id.btnPokusajPonovo).PerformClick();
+            Assert.Contains("txtListaItem: \"Vizir\"", phone.Run("wait 0"));
+            phone.Run("back");
             phone.Run("menu menuPocetna");
             Assert.Contains("txtTureItemNaziv: \"Antičko nasleđe\"", phone.Run("tap btnPocetnaIzlozbe"));
 
@@ -98,6 +108,53 @@ namespace Norvinia.Tests
             Assert.Contains("txtTuraPozicija: \"1/5\"", screen);
             Assert.Contains("txtObjekatNaziv: \"Velika sala\"", screen);
             Assert.DoesNotContain("ibtnTuraPrethodna", screen);
+        }
+
+        static int ClickHandlers(View view)
+        {
+            var click = (System.Delegate)typeof(View).GetField("Click", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            return click?.GetInvocationList().Length ?? 0;
+        }
+
+        [Fact]
+        public void ARowBoundAgainActsOnlyForItsNewItem()
+        {
+            Phone phone = Phones.Start();
+            phone.Run("menu menuTure");
+            Activity activity = DeviceHost.TopActivity;
+            List<Tura> ture = Baza.Ture("NORVINIA", Baza.TuraTip.Tura, "sr-Latn");
+            ture.Add(new Tura { Id = 0, Naziv = "Favoriti", Share = string.Empty, Favorit = true });
+
+            // A scrolled list binds a row's views to another item: a card with no share text hides the button.
+            var adapterTure = new RecyclerAdapterTure(activity, ture, activity.Resources.GetString(Resource.String.action_frg_favoriti));
+            var kartica = (ViewHolderTure)adapterTure.OnCreateViewHolder(null, 0);
+            adapterTure.OnBindViewHolder(kartica, 0);
+            adapterTure.OnBindViewHolder(kartica, 1);
+            Assert.Equal(ViewStates.Gone, kartica.ibtnTureItemShare.Visibility);
+            adapterTure.OnBindViewHolder(kartica, 0);
+            Assert.Equal((1, 1), (ClickHandlers(kartica.crdTureItem), ClickHandlers(kartica.ibtnTureItemShare)));
+            kartica.ibtnTureItemShare.PerformClick();
+            Assert.Single(DeviceHost.ExternalIntents);
+
+            var adapterTuraList = new RecyclerAdapterTuraList(activity, Baza.Tura("NORVINIA", Baza.TuraTip.Tura, 1, null, "sr-Latn").Item2);
+            var stavka = (ViewHolderTuraList)adapterTuraList.OnCreateViewHolder(null, 0);
+            adapterTuraList.OnBindViewHolder(stavka, 0);
+            adapterTuraList.OnBindViewHolder(stavka, 1);
+            Assert.Equal(1, ClickHandlers(stavka.LinListaItem));
+
+            // The list view's adapter gives a new row for a recycled one.
+            var adapter = new AdapterTure(activity, ture, activity.Resources.GetString(Resource.String.tura_tip_pojedinacna));
+            View red = adapter.GetView(1, adapter.GetView(0, null, null), null);
+            Assert.Equal("Favoriti", red.FindViewById<TextView>(Resource.Id.tvObjNaziv).Text);
+
+            // A search result's row: a tap opens its new exhibit alone.
+            var adapterLista = new RecyclerAdapterLista(activity, Baza.Pretraga("NORVINIA", "a", "sr-Latn"));
+            var rezultat = (ViewHolderLista)adapterLista.OnCreateViewHolder(null, 0);
+            adapterLista.OnBindViewHolder(rezultat, 0);
+            adapterLista.OnBindViewHolder(rezultat, 1);
+            rezultat.LinListaItem.PerformClick();
+            Assert.Contains("txtObjekatNaziv: \"" + rezultat.TxtListaItem.Text + "\"", phone.Run("wait 0"));
+            Assert.DoesNotContain("txtObjekatNaziv", phone.Run("back"));
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Norvinia
             }
             else
             {
-                if(ds != null && ds.Tables.Count > 0 && ds.Tables["Objekat"]?.Rows.Count > 0)
+                if(ds != null && ds.Tables.Count > 0 && ds.Tables[tblnaziv_izgled]?.Rows.Count > 0)
                 {
                     frgNaziv = ds.Tables[tblnaziv_izgled].Rows[0]["FotoUri"]?.ToString().Trim();
                     share = ds.Tables[tblnaziv_izgled].Rows[0]["Share"].ToString().Trim();
@@ -207,7 +207,7 @@ namespace Norvinia
         {
             linGreska.Visibility = ViewStates.Gone;
             linProgressRound.Visibility = ViewStates.Visible;
-            Tura();
+            Podaci();
         }
 
         void Podaci()
@@ -247,7 +247,7 @@ namespace Norvinia
                     linProgressRound.Visibility = ViewStates.Gone;
                 }
                 else
-                    mobile.TuraAsync(Resources.GetString(Resource.String.db_name), 0, favoriti_id, PreferenceManager.GetDefaultSharedPreferences(this.Activity).GetString(Context.Resources.GetString(Resource.String.key_ini_file_jezik), Resources.GetString(Resource.String.ini_file_sr_code)));
+                    mobile.TuraAsync(Resources.GetString(Resource.String.db_name), tura_id, favoriti_id, PreferenceManager.GetDefaultSharedPreferences(this.Activity).GetString(Context.Resources.GetString(Resource.String.key_ini_file_jezik), Resources.GetString(Resource.String.ini_file_sr_code)));
             }
             catch (Exception ex)
             {

@@ -26,6 +26,7 @@ namespace Norvinia
         public ImageView ImgListaItem { get; private set; }
         public TextView TxtListaItem { get; private set; }
         public TextView TxtListaItem2 { get; private set; }
+        public EventHandler LinListaItemClick { get; set; }
 
         public ViewHolderTuraList(View itemView) : base(itemView)
         {
@@ -60,7 +61,8 @@ namespace Norvinia
 
             vh.TxtListaItem.Text = listaTuraItem[position].Naziv;
 
-            vh.LinListaItem.Click += (object sender, EventArgs e) =>
+            vh.LinListaItem.Click -= vh.LinListaItemClick;
+            vh.LinListaItem.Click += vh.LinListaItemClick = (object sender, EventArgs e) =>
             {
                 Bundle arguments = new Bundle();
                 arguments.PutParcelableArrayList(context.Resources.GetString(Resource.String.key_favoriti), listaTuraItem.ToArray());

@@ -24,6 +24,7 @@ namespace Norvinia
         public ImageView ImgListaItem { get; private set; }
         public TextView TxtListaItem { get; private set; }
         public TextView TxtListaItem2 { get; private set; }
+        public EventHandler LinListaItemClick { get; set; }
 
         public ViewHolderLista(View itemView) : base(itemView)
         {
@@ -57,7 +58,8 @@ namespace Norvinia
             vh.TxtListaItem.Text = listaListaItem[position].Naziv;
             vh.TxtListaItem2.Text = listaListaItem[position].Oznaka;
 
-            vh.LinListaItem.Click += (sender, e) =>
+            vh.LinListaItem.Click -= vh.LinListaItemClick;
+            vh.LinListaItem.Click += vh.LinListaItemClick = (sender, e) =>
             {
                 var id = listaListaItem[position].Id;
                 Bundle data = new Bundle();

@@ -49,7 +49,7 @@ namespace Norvinia
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             Tura turaItem = listaTuraItem[position];
-            View view = convertView;
+            View view = null;
             if (view == null)
             {
                 // KVIZ NA TERENU

@@ -27,6 +27,8 @@ namespace Norvinia
         public ImageButton ibtnTureItemShare { get; private set; }
         public CardView crdTureItem { get; private set; }
         public TextView txtTureItemCena { get; private set; }
+        public EventHandler crdTureItemClick { get; set; }
+        public EventHandler ibtnTureItemShareClick { get; set; }
 
         public ViewHolderTure(View itemView) : base(itemView)
         {
@@ -70,7 +72,8 @@ namespace Norvinia
                 Glide.With(context).Load(listaTuraItem[position].FotoUri).Apply(reqOptions).Into(vh.imgTureItem);
                 vh.txtTureItemNaziv.Text = listaTuraItem[position].Naziv;
                 vh.txtTureItemPodnaslov.Text = listaTuraItem[position].Opis;
-                vh.crdTureItem.Click += delegate
+                vh.crdTureItem.Click -= vh.crdTureItemClick;
+                vh.crdTureItem.Click += vh.crdTureItemClick = delegate
                 {
                     Bundle args = new Bundle();
                     args.PutInt(context.Resources.GetString(Resource.String.turaItemValue), listaTuraItem[position].Id);
@@ -113,10 +116,12 @@ namespace Norvinia
                     Delimiter = DelDelimiter;
                 }
 
+                vh.ibtnTureItemShare.Click -= vh.ibtnTureItemShareClick;
+                vh.ibtnTureItemShare.Visibility = ViewStates.Gone;
                 if (listaTuraItem[position].Share != string.Empty)
                 {
                     vh.ibtnTureItemShare.Visibility = ViewStates.Visible;
-                    vh.ibtnTureItemShare.Click += delegate
+                    vh.ibtnTureItemShare.Click += vh.ibtnTureItemShareClick = delegate
                     {
                         var intent = new Intent()
                             .SetAction(Intent.ActionSend)
@@ -126,7 +131,8 @@ namespace Norvinia
                         context.StartActivity(intent);
                     };
                 }
-                vh.crdTureItem.Click += delegate
+                vh.crdTureItem.Click -= vh.crdTureItemClick;
+                vh.crdTureItem.Click += vh.crdTureItemClick = delegate
                 {
                     Bundle args = new Bundle();
                     args.PutString(context.Resources.GetString(Resource.String.turaTipKey), context.Resources.GetString(Resource.String.turaTipGPS));
@@ -178,10 +184,12 @@ namespace Norvinia
                     Delimiter = DelDelimiter;
                 }
 
+                vh.ibtnTureItemShare.Click -= vh.ibtnTureItemShareClick;
+                vh.ibtnTureItemShare.Visibility = ViewStates.Gone;
                 if (listaTuraItem[position].Share != string.Empty)
                 {
                     vh.ibtnTureItemShare.Visibility = ViewStates.Visible;
-                    vh.ibtnTureItemShare.Click += delegate
+                    vh.ibtnTureItemShare.Click += vh.ibtnTureItemShareClick = delegate
                     {
                         var intent = new Intent()
                             .SetAction(Intent.ActionSend)
@@ -191,7 +199,8 @@ namespace Norvinia
                         context.StartActivity(intent);
                     };
                 }
-                vh.crdTureItem.Click += delegate
+                vh.crdTureItem.Click -= vh.crdTureItemClick;
+                vh.crdTureItem.Click += vh.crdTureItemClick = delegate
                 {
                     Bundle args = new Bundle();
                     args.PutString(context.Resources.GetString(Resource.String.turaTipKey), context.Resources.GetString(Resource.String.turaTipLokacija));
