@@ -1,5 +1,10 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Android.App;
+using Android.Support.V4.App;
+using Shared;
 using Device;
 using Xunit;
 
@@ -69,7 +74,9 @@ namespace Norvinia.Tests
             // A drag seeks (and plays on); the bar follows the position.
             screen = phone.Run("seek skbAudio 15000");
             Assert.Contains("amfora_sr.mp3 playing 0:15/0:20", screen);
-            Assert.True(int.Parse(Regex.Match(phone.Run("wait 1.2"), @"skbAudio: (\d+)/20000").Groups[1].Value) > 15000);
+            screen = phone.Run("wait 1.2");
+            Assert.True(int.Parse(Regex.Match(screen, @"skbAudio: (\d+)/20000").Groups[1].Value) > 15000);
+            Assert.Contains("ibtnPlayPause: [@drawable/ic_media_pause]", screen);
 
             // The amphora of the open tour plays until another object opens.
             phone.Run("menu menuTure");
@@ -79,6 +86,12 @@ namespace Norvinia.Tests
             screen = phone.Run("tap linListaItem 1");
             Assert.Contains("txtObjekatNaziv: \"Perjanica\"", screen);
             Assert.Contains("amfora_sr.mp3 paused", screen);
+
+            // A page that is left no longer hears the signal.
+            Fragment perjanica = ((FragmentActivity)DeviceHost.TopActivity).SupportFragmentManager.FindFragmentByTag(typeof(FrgObjekat).FullName);
+            phone.Run("back");
+            var signal = (Delegate)typeof(Signal).GetField("SignalSet", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.DoesNotContain(perjanica, signal.GetInvocationList().Select(d => d.Target));
         }
 
         [Fact]

@@ -266,7 +266,7 @@ namespace Norvinia
                     sinhroQrCode = ds.Tables["Objekat"].Rows[0]["FotoUri"]?.ToString().Trim();
                     mrId = ds.Tables["Objekat"].Rows[0]["MrId"].TryInt() ?? 0;
                     x = ds.Tables["Objekat"].Rows[0]["X"].TryInt() ?? 0;
-                    y = ds.Tables["Objekat"].Rows[0]["X"].TryInt() ?? 0;
+                    y = ds.Tables["Objekat"].Rows[0]["Y"].TryInt() ?? 0;
                     brojEksponata = ds.Tables["Objekat"].Rows[0]["BrojEksponata"].TryInt() ?? 0;
                     share = ds.Tables["Objekat"].Rows[0]["Share"].ToString().Trim();
                     opis = ds.Tables["Objekat"].Rows[0]["Opis"].ToString().Trim();
@@ -615,11 +615,14 @@ namespace Norvinia
 
         void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (!this.trackingTouch)
+            this.Activity.RunOnUiThread(() =>
+            {
+            if (!this.trackingTouch && mediaPlayer != null)
             {
                 skbAudio.Progress = mediaPlayer.CurrentPosition;
             }
             this.PodesiIbtnPlayPause();
+            });
         }
 
         void PodesiIbtnPlayPause()
@@ -649,6 +652,7 @@ namespace Norvinia
 
         public override void OnDestroy()
         {
+            Signal.SignalSet -= Signal_SignalSet;
             this.MediaPlayerKill();
             base.OnDestroy();
         }

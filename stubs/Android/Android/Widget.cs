@@ -132,6 +132,11 @@ namespace Android.Widget
 
         public virtual void SetImageDrawable(Drawable drawable)
         {
+            // As Android's view root does when a view is changed off the main thread.
+            if (!Android.OS.Looper.IsMainThread)
+            {
+                throw new Java.Lang.RuntimeException("Only the original thread that created a view hierarchy can touch its views.");
+            }
             Drawable = drawable;
         }
 
