@@ -150,7 +150,7 @@ INSERT INTO Predmet (PredmetID, MUZEJSKI_PREDMET_mr_id, PredmetInventarskiBroj, 
     (1, 301, '0001', '', NULL, 2, 1),
     (2, 302, '0002', '', NULL, 2, 1),
     (3, 303, '0003', '', 2, 2, 1),
-    (4, 304, '0004', '', 2, 2, 1),
+    (4, 304, '0004', 'S', 2, 2, 1),
     (5, 305, '0005', '', NULL, 2, 1);
 
 INSERT INTO Predm_oj (Predm_oj_PredmetID, Predm_oj_id_oraaa, Predm_oj_id_lokac, Predm_oj_x, Predm_oj_y, Predm_oj_sort, Predm_oj_o) VALUES

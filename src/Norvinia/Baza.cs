@@ -273,7 +273,7 @@ namespace Norvinia
                                              WHERE Oraaa.KOD_ORG = ? AND 
                                                    Jezik_naziv.Jezik_sn = ? AND 
                                                    Jezik_opis.Jezik_sn = ? AND 
-                                                   (substr(PredmetInventarskiBroj + PredmetBrojSpecijalnogInventara, instr(PredmetInventarskiBroj + PredmetBrojSpecijalnogInventara + '.', '%[^0]%') ) = ? OR 
+                                                   (ltrim(PredmetInventarskiBroj || PredmetBrojSpecijalnogInventara, '0') = ? OR 
                                                     Prev_naziv.Prev_tekst_html LIKE ? OR 
                                                     Prev_opis.Prev_tekst_html LIKE ?)", UstanovaOznaka, LanguageCode, LanguageCode, Uslov.TrimStart('0'), "%" + Uslov + "%", "%" + Uslov + "%");
             }
@@ -669,7 +669,7 @@ namespace Norvinia
                                                                                                     )
                                                             ||                                      '%' AND 
                                                                               P.Predm_oj_id_lokac IN (
-                                                                                  SELECT Lokac.ID_LOKAC
+                                                                                  SELECT LOKAC_HIJE.ID_LOKAC
                                                                                     FROM LOKAC_HIJE
                                                                                    WHERE LOKAC_HIJE.ID_LOKAC_TOP = Lokac.ID_LOKAC OR 
                                                                                          LOKAC_HIJE.ID_LOKAC = Lokac.ID_LOKAC

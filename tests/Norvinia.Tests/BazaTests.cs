@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+using SharedBasic;
 using Xunit;
 
 namespace Norvinia.Tests
@@ -62,6 +63,7 @@ namespace Norvinia.Tests
             Assert.Equal(2, Baza.Objekat(Muzej, Baza.ObjekatTip.Eksponat, 2, 0, jezik).Item1.Single().BrojEksponata);
             Tuple<List<Objekat>, List<Video>> prostor = Baza.Objekat(Muzej, Baza.ObjekatTip.Prostor, 2, 1, jezik);
             Assert.Equal((sala, 4), (prostor.Item1.Single().Naziv, prostor.Item1[0].BrojEksponata));
+            Assert.Equal(5, Baza.Objekat(Muzej, Baza.ObjekatTip.Prostor, 1, 0, jezik).Item1.Single().BrojEksponata);
             Assert.Empty(prostor.Item2);
             Assert.Equal(stavke.Item2[3].Naziv, Baza.Objekat(Muzej, Baza.ObjekatTip.Tranzicija, 4, 4, jezik).Item1.Single().Naziv);
 
@@ -78,9 +80,18 @@ namespace Norvinia.Tests
             // Search, the exhibits of a space and of a parent exhibit.
             Assert.Equal(amfora, Baza.Pretraga(Muzej, amfora.Substring(0, 3), jezik).Single().Naziv);
             Assert.Empty(Baza.Pretraga(Muzej, "zzz", jezik));
+            Assert.Equal(4, Baza.Pretraga(Muzej, "0004S", jezik).Single().Id);
             Assert.Equal(new[] { 1, 2, 3, 4 }, Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Prostor, 1, jezik).Select(l => l.Id));
             Assert.Empty(Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Prostor, 3, jezik));
             Assert.Equal(new[] { 3, 4 }, Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Eksponat, 2, jezik).Select(l => l.Id));
+        }
+
+        [Fact]
+        public void TryConversionsGiveTheDefaultForNullOrAValueThatIsNotOne()
+        {
+            object nista = null;
+            Assert.Equal((5, (int?)null, (double?)1.5, (bool?)true), (nista.TryInt(5).Value, nista.TryInt(), nista.TryDouble(1.5), nista.TryBool(true)));
+            Assert.Equal((7, (long?)12), (DBNull.Value.TryInt(7).Value, "12".TryLong()));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToDouble(value);
+                result = value == null ? defaultValue : Convert.ToDouble(value);
             }
             catch
             {
@@ -34,7 +34,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToInt32(value);
+                result = value == null ? defaultValue : Convert.ToInt32(value);
             }
             catch
             {
@@ -54,7 +54,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToInt64(value);
+                result = value == null ? defaultValue : Convert.ToInt64(value);
             }
             catch
             {
@@ -73,7 +73,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToBoolean(value);
+                result = value == null ? defaultValue : Convert.ToBoolean(value);
             }
             catch
             {
@@ -92,7 +92,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToDateTime(value);
+                result = value == null ? defaultValue : Convert.ToDateTime(value);
             }
             catch
             {
@@ -111,7 +111,7 @@ namespace SharedBasic
 
             try
             {
-                result = Convert.ToSingle(value);
+                result = value == null ? defaultValue : Convert.ToSingle(value);
             }
             catch
             {
