@@ -75,13 +75,14 @@ namespace Norvinia.Tests
         }
 
         [Fact]
-        public void BeaconOfAnExhibitOpensItsPageAndOneNotANumberIsLogged()
+        public void BeaconOfAnExhibitOpensItsPageAndOneBeyondTheIdsIsLogged()
         {
             Phone phone = Phones.Start();
 
-            string screen = phone.Run("beacon 00112233445566778899 0000000000AB");
-            Assert.Contains(DeviceHost.Log, l => l.Contains("BeaconManager_BeaconAdded(): The input string '0000000000AB' was not in a correct format."));
+            string screen = phone.Run("beacon 00112233445566778899 FFFFFFFFFFFF");
+            Assert.Contains(DeviceHost.Log, l => l.Contains("BeaconManager_BeaconAdded(): Value was either too large or too small for an Int32."));
             Assert.DoesNotContain("txtObjekatNaziv", screen);
+            Assert.Equal(171, Ble.ByteArray2Int64(new byte[] { 0, 0, 0, 0, 0, 0xAB }));
 
             Assert.Contains("txtObjekatNaziv: \"Amfora\"", phone.Run("beacon 00112233445566778899 000000000001"));
         }

@@ -63,7 +63,7 @@ namespace Norvinia
             if (fileInfo.Exists)
                 fileInfo.Delete();
             if (Resources.GetBoolean(Resource.Boolean.SkriptaObb))
-                Razno.KopirajIzObb<ZipFileContentProvider>(Context, panoramaUri.Path.StartsWith("/") ? panoramaUri.Path.Remove(0, 1) : panoramaUri.Path.Remove(0, 1), fileInfo.FullName);
+                Razno.KopirajIzObb<ZipFileContentProvider>(Context, panoramaUri.Path.StartsWith("/") ? panoramaUri.Path.Remove(0, 1) : panoramaUri.Path, fileInfo.FullName);
             else
                 Razno.KopirajSaUri(Context, Activity.Assets, panoramaUri, fileInfo.FullName);
             Android.Net.Uri panoramaLocalUri = Android.Net.Uri.Parse($"file://{fileInfo.FullName}");
