@@ -97,9 +97,9 @@ namespace Norvinia
                     fotoGalerija = new FotoGalerija();
 
                     List<Tuple<string, string, string>> lfoto = new List<Tuple<string, string, string>>();
-                    foreach (DataRow rrow in ds.Tables["FotoGalerija"]?.Rows)
+                    foreach (DataRow row in ds.Tables["FotoGalerija"]?.Rows)
                     {
-                        lfoto.Add(new Tuple<string, string, string>(rrow["FotoUri"].ToString(), rrow["Naziv"].ToString(), rrow["Opis"].ToString()));
+                        lfoto.Add(new Tuple<string, string, string>(row["FotoUri"].ToString(), row["Naziv"].ToString(), row["Opis"].ToString()));
                     }
 
                     fotoGalerija.Foto = lfoto;

@@ -88,7 +88,7 @@ namespace Norvinia
 
                         ImageView ivObjektFoto = view.FindViewById<ImageView>(Resource.Id.ivObjFoto);
                         TextView tvObjektNaziv = view.FindViewById<TextView>(Resource.Id.tvObjNaziv);
-                        TextView tvTuraDetaljenja = view.FindViewById<TextView>(Resource.Id.tvTuraDetalji);
+                        TextView tvTuraDetalji = view.FindViewById<TextView>(Resource.Id.tvTuraDetalji);
 
                         ImageButton ibShare = view.FindViewById<ImageButton>(Resource.Id.ibShare);
 
@@ -107,25 +107,25 @@ namespace Norvinia
 
                         if (turaItem.Audio)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_audio);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_audio);
                             decl = razmak;
                         }
 
                         if (turaItem.Decija)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_decija);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_decija);
                             decl = razmak;
                         }
 
                         if (turaItem.Znakovna)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_znakovna);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_znakovna);
                             decl = razmak;
                         }
 
                         if (turaItem.Broj != null)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + "(" + turaItem.Broj + ")";
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + "(" + turaItem.Broj + ")";
                             decl = razmak;
                         }
 
@@ -164,7 +164,7 @@ namespace Norvinia
                         ImageView ivObjektFoto = view.FindViewById<ImageView>(Resource.Id.ivObjFoto);
                         TextView tvCena = view.FindViewById<TextView>(Resource.Id.tvCena);
                         TextView tvObjektNaziv = view.FindViewById<TextView>(Resource.Id.tvObjNaziv);
-                        TextView tvTuraDetaljenja = view.FindViewById<TextView>(Resource.Id.tvTuraDetalji);
+                        TextView tvTuraDetalji = view.FindViewById<TextView>(Resource.Id.tvTuraDetalji);
                         ImageButton ibShare = view.FindViewById<ImageButton>(Resource.Id.ibShare);
 
                         CardView cvObjekat = view.FindViewById<CardView>(Resource.Id.cvObjKat);
@@ -183,25 +183,25 @@ namespace Norvinia
 
                         if (turaItem.Audio)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_audio);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_audio);
                             decl = razmak;
                         }
 
                         if (turaItem.Decija)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_decija);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_decija);
                             decl = razmak;
                         }
 
                         if (turaItem.Znakovna)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_znakovna);
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + context.Resources.GetString(Resource.String.tura_modalitet_znakovna);
                             decl = razmak;
                         }
 
                         if (turaItem.Broj != null)
                         {
-                            tvTuraDetaljenja.Text = tvTuraDetaljenja.Text + decl + "(" + turaItem.Broj + ")";
+                            tvTuraDetalji.Text = tvTuraDetalji.Text + decl + "(" + turaItem.Broj + ")";
                             decl = razmak;
                         }
 

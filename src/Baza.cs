@@ -94,7 +94,7 @@ namespace Norvinia
 			                                                            AND Medijateka.mr_id = Lokac.lokac_mr_id limit 1
 		                                                        ) AS ThumbnailUri
 	                                                        ,'" + Expansion.UriLokac + @"' || '/' || Lokac.LOKAC_overlay AS OverlayUri
-	                                                        ,'" + Expansion.UriPsh + @"' || '/' || 
+	                                                        ,'" + Expansion.UriPhs + @"' || '/' || 
                                                                 (
 		                                                            SELECT Replace(Medijateka.MedijatekaPutanjaFajla, '\', '/')
 		                                                            FROM Medijateka

@@ -57,7 +57,7 @@ namespace Norvinia
 		/// <summary>
 		/// Sve slike eksponata i panorame. I velike i sitne fotografije.
 		/// </summary>
-		public static string UriPsh
+		public static string UriPhs
 		{
 			get
 			{

@@ -38,8 +38,8 @@ namespace Norvinia
                 phtFoto = viewFoto.FindViewById<PhotoView>(Resource.Id.phtFoto);
 
                 RequestOptions reqOptions = new RequestOptions();
-                ObjectKey ok = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
-                reqOptions.InvokeSignature(ok).Override(int.MinValue, int.MinValue);
+                ObjectKey signature = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
+                reqOptions.InvokeSignature(signature).Override(int.MinValue, int.MinValue);
 
                 Glide.With(this).
                     Load(Arguments.GetString(Resources.GetString(Resource.String.param_modered))).
@@ -58,9 +58,9 @@ namespace Norvinia
 
         public bool OnResourceReady(Java.Lang.Object resource, Java.Lang.Object model, ITarget target, Com.Bumptech.Glide.Load.DataSource dataSource, bool isFirstResource)
         {
-            ImageViewTarget im = target.JavaCast<ImageViewTarget>();
-            BitmapDrawable p = resource.JavaCast<BitmapDrawable>();
-            im.SetDrawable(p);
+            ImageViewTarget imageViewTarget = target.JavaCast<ImageViewTarget>();
+            BitmapDrawable drawable = resource.JavaCast<BitmapDrawable>();
+            imageViewTarget.SetDrawable(drawable);
 
             txtFoto.Text = txtFoto.Text + (txtFoto.Text == string.Empty ? string.Empty : "\r\n") + Arguments.GetString(Resources.GetString(Resource.String.param_dat_moder), string.Empty);
             txtFoto.Text = txtFoto.Text + (txtFoto.Text == string.Empty ? string.Empty : "\r\n") + Arguments.GetString(Resources.GetString(Resource.String.param_moderator), string.Empty);

@@ -106,15 +106,15 @@ namespace Norvinia
 				int idStavke = kvizData.IdStavke;
 				if (idStavke == 0)
 					idStavke = kvizData.Kviz.Item2[0].Id;
-				var x = kvizData.Kviz.Item2.FirstOrDefault(y => y.Id == idStavke);
+				var stavka = kvizData.Kviz.Item2.FirstOrDefault(y => y.Id == idStavke);
 
-				RequestOptions Rq = new RequestOptions();
-				ObjectKey ar = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
-				Rq.InvokeSignature(ar);		// Da bi se osvežio cache.
-				Glide.With(this).Load(x.FotoUri).Apply(Rq).Into(imgKviz);
+				RequestOptions requestOptions = new RequestOptions();
+				ObjectKey signature = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
+				requestOptions.InvokeSignature(signature);		// Da bi se osvežio cache.
+				Glide.With(this).Load(stavka.FotoUri).Apply(requestOptions).Into(imgKviz);
 
-				int bodovi = x.Bodovi;
-				string pitanje = x.Pitanje.Trim();
+				int bodovi = stavka.Bodovi;
+				string pitanje = stavka.Pitanje.Trim();
 				pitanje += " (" + string.Format(Resources.GetString(Resource.String.kvizBodovi), (object)bodovi) + ")";
 				if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
 				{
@@ -126,29 +126,29 @@ namespace Norvinia
 				}
 				txtKvizPitanje.MovementMethod = LinkMovementMethod.Instance;
 
-				int tacanOdgovor = x.TacanOdgovor;
+				int tacanOdgovor = stavka.TacanOdgovor;
 
-				string odgovor1 = x.Odgovor1;
+				string odgovor1 = stavka.Odgovor1;
 				btnKvizOdgovor1.Text = odgovor1;
 				btnKvizOdgovor1.Visibility = odgovor1.Length > 0 ? ViewStates.Visible : ViewStates.Invisible;
 				btnKvizOdgovor1.Click += (sender, e) => { Odgovor(sender, 1, tacanOdgovor, ref kvizData, bodovi); };
 
-				string odgovor2 = x.Odgovor2;
+				string odgovor2 = stavka.Odgovor2;
 				btnKvizOdgovor2.Text = odgovor2;
 				btnKvizOdgovor2.Visibility = odgovor2.Length > 0 ? ViewStates.Visible : ViewStates.Invisible;
 				btnKvizOdgovor2.Click += (sender, e) => { Odgovor(sender, 2, tacanOdgovor, ref kvizData, bodovi); };
 
-				string odgovor3 = x.Odgovor3;
+				string odgovor3 = stavka.Odgovor3;
 				btnKvizOdgovor3.Text = odgovor3;
 				btnKvizOdgovor3.Visibility = odgovor3.Length > 0 ? ViewStates.Visible : ViewStates.Invisible;
 				btnKvizOdgovor3.Click += (sender, e) => { Odgovor(sender, 3, tacanOdgovor, ref kvizData, bodovi); };
 
-				string odgovor4 = x.Odgovor4;
+				string odgovor4 = stavka.Odgovor4;
 				btnKvizOdgovor4.Text = odgovor4;
 				btnKvizOdgovor4.Visibility = odgovor4.Length > 0 ? ViewStates.Visible : ViewStates.Invisible;
 				btnKvizOdgovor4.Click += (sender, e) => { Odgovor(sender, 4, tacanOdgovor, ref kvizData, bodovi); };
 
-				string komentar = x.Komentar.Trim();
+				string komentar = stavka.Komentar.Trim();
 				if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
 				{
 					txtKvizKomentar.SetText(Android.Text.Html.FromHtml(komentar, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
@@ -213,12 +213,12 @@ namespace Norvinia
 			}
 		}
 
-		private void Odgovor(object sender, int odgovor, int tacanOdogovor, ref KvizData kvizData, int poeni)
+		private void Odgovor(object sender, int odgovor, int tacanOdgovor, ref KvizData kvizData, int poeni)
 		{
 			Color colorTacan = Color.DarkGreen;
 			Color colorNetacan = Color.Red;
 
-			if (odgovor != tacanOdogovor)		// Sa netačne.
+			if (odgovor != tacanOdgovor)		// Sa netačne.
 				switch (odgovor)
 				{
 					case 1:
@@ -239,7 +239,7 @@ namespace Norvinia
 			else
 				kvizData.BodoviZbir += poeni;
 
-			switch (tacanOdogovor)      // Sa tačne.
+			switch (tacanOdgovor)      // Sa tačne.
 			{
 				case 1:
 					btnKvizOdgovor1.BackgroundTintList = ColorStateList.ValueOf(colorTacan);

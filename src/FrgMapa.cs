@@ -124,15 +124,15 @@ namespace Norvinia
             try
             {
                 List<ObjekatId> objektiId = null;
-                var objektiODekretA = Arguments.GetParcelableArrayList(Activity.Resources.GetString(Resource.String.varTuraList));
-                if (objektiODekretA != null)
+                var turaPodaci = Arguments.GetParcelableArrayList(Activity.Resources.GetString(Resource.String.varTuraList));
+                if (turaPodaci != null)
                 {
                     listTuraItem = new List<TuraItem>();
                     objektiId = new List<ObjekatId>();
-                    foreach (TuraItem objekatODekreta in objektiODekretA)
+                    foreach (TuraItem turaItem in turaPodaci)
                     {
-                        listTuraItem.Add(objekatODekreta);
-                        objektiId.Add(new ObjekatId() { ObjekatTip = objekatODekreta.Tip == "P" ? ObjekatTip.Prostor : ObjekatTip.Eksponat, Id = objekatODekreta.ObjekatId == null ? 0 : (int)objekatODekreta.ObjekatId });
+                        listTuraItem.Add(turaItem);
+                        objektiId.Add(new ObjekatId() { ObjekatTip = turaItem.Tip == "P" ? ObjekatTip.Prostor : ObjekatTip.Eksponat, Id = turaItem.ObjekatId == null ? 0 : (int)turaItem.ObjekatId });
                     }
                 }
                 else if (ArgTipMapeValue == Resources.GetString(Resource.String.vrtmpInterni))
@@ -157,11 +157,11 @@ namespace Norvinia
                     mobile.MapaV2Async(Resources.GetString(Resource.String.norviniaReferenceHash), 0, Resources.GetString(Resource.String.opisMapaObj), NivoPublikacije.JavniIInterni, objektiId?.ToArray(), Android.Support.V7.Preferences.PreferenceManager.GetDefaultSharedPreferences(Context).GetString(Context.Resources.GetString(Resource.String.prstKulturaTag), Context.Resources.GetString(Resource.String.prstKulturaValue)));
                 }
             }
-            catch (Exception dp)
+            catch (Exception ex)
             {
                 linProgressRound.Visibility = ViewStates.Gone;
                 linGreska.Visibility = ViewStates.Visible;
-                Razno.LogError(Context, GetType(), MethodBase.GetCurrentMethod(), dp);
+                Razno.LogError(Context, GetType(), MethodBase.GetCurrentMethod(), ex);
             }
         }
 
@@ -172,10 +172,10 @@ namespace Norvinia
                 ds = e.Result;
                 MapaPrikaz(ds, null);
             }
-            catch (Exception dp)
+            catch (Exception ex)
             {
                 linGreska.Visibility = ViewStates.Visible;
-                Razno.LogError(Context, GetType(), MethodBase.GetCurrentMethod(), dp);
+                Razno.LogError(Context, GetType(), MethodBase.GetCurrentMethod(), ex);
             }
             finally
             {
@@ -264,8 +264,8 @@ namespace Norvinia
             if (lstImageButton == null && mapa != null)
             {
                 lstImageButton = new List<Tuple<Android.Graphics.Point, ImageButton, int>>();
-                foreach (List<MapaTacka> mapTacks in new List<MapaTacka>[] { mapa.Item2.Cast<MapaTacka>().ToList(), mapa.Item3.Cast<MapaTacka>().ToList() })
-                    foreach (MapaTacka mp in mapTacks)
+                foreach (List<MapaTacka> mapaTacke in new List<MapaTacka>[] { mapa.Item2.Cast<MapaTacka>().ToList(), mapa.Item3.Cast<MapaTacka>().ToList() })
+                    foreach (MapaTacka mp in mapaTacke)
                         if ((mp.Naziv ?? string.Empty) != string.Empty && mp.X > 0 && mp.Y > 0)
                         {
                             ImageButton imageButton = new ImageButton(Activity);
@@ -369,11 +369,11 @@ namespace Norvinia
                                                     if (fragment != null && fragment.GetType() == typeof(FrgTura))
                                                     {
                                                         List<TuraItem> listaTuraItem = ((FrgTura)fragment).listaTuraItem;
-                                                        int indVTuraProstor = listaTuraItem.FindIndex(l => l.Tip == "E" && l.ObjekatId == mp.Id);
-                                                        if (indVTuraProstor > -1)
+                                                        int indVTuraEksponat = listaTuraItem.FindIndex(l => l.Tip == "E" && l.ObjekatId == mp.Id);
+                                                        if (indVTuraEksponat > -1)
                                                         {
                                                             this.Activity.SupportFragmentManager.PopBackStack(typeof(FrgTura).FullName, 0);
-                                                            ((FrgTura)fragment).PostaviIndex(indVTuraProstor);
+                                                            ((FrgTura)fragment).PostaviIndex(indVTuraEksponat);
                                                             turaUredu = true;
                                                         }
                                                     }

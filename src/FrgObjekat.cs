@@ -241,7 +241,7 @@ namespace Norvinia
             var nazivPrethodni = string.Empty;
             int? idSledeci = null;
             var nazivSledeci = string.Empty;
-            var sinhroQrCode = string.Empty;
+            var fotoUri = string.Empty;
             int mrId = 0;
             int x = 0;
             int y = 0;
@@ -263,7 +263,7 @@ namespace Norvinia
                     nazivPrethodni = ds.Tables["Objekat"].Rows[0]["NazivPrethodni"]?.ToString().Trim();
                     idSledeci = ds.Tables["Objekat"].Rows[0]["IdSledeci"].TryInt();
                     nazivSledeci = ds.Tables["Objekat"].Rows[0]["NazivSledeci"]?.ToString().Trim();
-                    sinhroQrCode = ds.Tables["Objekat"].Rows[0]["FotoUri"]?.ToString().Trim();
+                    fotoUri = ds.Tables["Objekat"].Rows[0]["FotoUri"]?.ToString().Trim();
                     mrId = ds.Tables["Objekat"].Rows[0]["MrId"].TryInt() ?? 0;
                     x = ds.Tables["Objekat"].Rows[0]["X"].TryInt() ?? 0;
                     y = ds.Tables["Objekat"].Rows[0]["Y"].TryInt() ?? 0;
@@ -284,7 +284,7 @@ namespace Norvinia
                 nazivPrethodni = objekat.Item1[0].NazivPrethodni ?? string.Empty;
                 idSledeci = objekat.Item1[0].IdSledeci ?? 0;
                 nazivSledeci = objekat.Item1[0].NazivSledeci ?? string.Empty;
-                sinhroQrCode = objekat.Item1[0].FotoUri ?? string.Empty;
+                fotoUri = objekat.Item1[0].FotoUri ?? string.Empty;
                 mrId = objekat.Item1[0].MrId;
                 x = objekat.Item1[0].X;
                 y = objekat.Item1[0].Y;
@@ -391,13 +391,13 @@ namespace Norvinia
                     this.btnObjekatPrethodni.Visibility = ViewStates.Invisible;
                 }
             }
-            if (sinhroQrCode != string.Empty)
+            if (fotoUri != string.Empty)
             {
                 this.imgObjekat.Visibility = ViewStates.Visible;
                 var options = new RequestOptions();
                 ObjectKey signature = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
                 options.InvokeSignature(signature);
-                Glide.With(this).Load(sinhroQrCode).Apply(options).Into(imgObjekat);
+                Glide.With(this).Load(fotoUri).Apply(options).Into(imgObjekat);
                 if (this.Arguments.GetString(this.Resources.GetString(Resource.String.FRG_ARG_OBJEKAT_TIP), string.Empty) != this.Resources.GetString(Resource.String.Tranzicija))
                 {
                     imgObjekat.Click += delegate

@@ -90,7 +90,7 @@ namespace Norvinia
         void PodaciPrikaz(DataSet ds, Tuple<List<Tura>, List<TuraItem>> tura)
         {
             int tura_id = Arguments.GetInt(Resources.GetString(Resource.String.key_frg_id), 0);
-            string frgNaziv = string.Empty;
+            string fotoUri = string.Empty;
             string share = string.Empty;
             string opis = string.Empty;
             string tblnaziv_izgled = string.Empty;
@@ -109,7 +109,7 @@ namespace Norvinia
 
             if (tura_id == 0)  // Frg Favoriti
             {
-                frgNaziv = "file:///android_asset/Slike/Ture/Favoriti.jpg";
+                fotoUri = "file:///android_asset/Slike/Ture/Favoriti.jpg";
                 share = Resources.GetString(Resource.String.favoriti_share);
                 opis = Resources.GetString(Resource.String.favoriti_opis);
             }
@@ -117,25 +117,25 @@ namespace Norvinia
             {
                 if(ds != null && ds.Tables.Count > 0 && ds.Tables[tblnaziv_izgled]?.Rows.Count > 0)
                 {
-                    frgNaziv = ds.Tables[tblnaziv_izgled].Rows[0]["FotoUri"]?.ToString().Trim();
+                    fotoUri = ds.Tables[tblnaziv_izgled].Rows[0]["FotoUri"]?.ToString().Trim();
                     share = ds.Tables[tblnaziv_izgled].Rows[0]["Share"].ToString().Trim();
                     opis = ds.Tables[tblnaziv_izgled].Rows[0]["Opis"].ToString().Trim();
                 }
                 else if (tura?.Item1.Count > 0)
                 {
-                    frgNaziv = tura.Item1[0].FotoUri;
+                    fotoUri = tura.Item1[0].FotoUri;
                     share = tura.Item1[0].Share;
                     opis = tura.Item1[0].Opis;
                 }
             }
 
-            if (frgNaziv != string.Empty)
+            if (fotoUri != string.Empty)
             {
                 imgTuraLista.Visibility = ViewStates.Visible;
                 RequestOptions requestOptions = new RequestOptions();
                 ObjectKey key = new ObjectKey(DateTime.Now.ToString(Razno.kulturaEnUs));
                 requestOptions.InvokeSignature(key);
-                Glide.With(this).Load(frgNaziv).Apply(requestOptions).Into(imgTuraLista);
+                Glide.With(this).Load(fotoUri).Apply(requestOptions).Into(imgTuraLista);
             }
 
             if (share != string.Empty)

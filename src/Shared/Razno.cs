@@ -249,11 +249,11 @@ namespace Shared
         /// <param name="streamType">Stream tip.</param>
         /// <param name="volume">Jacina.</param>
         /// <param name="toneType">Tip tona</param>
-        /// <param name="duratiomMs">Trajanje u milisekundama.</param>
-        public static void GenerisiZvuk(Android.Media.Stream streamType, int volume, Tone toneType, int duratiomMs)
+        /// <param name="durationMs">Trajanje u milisekundama.</param>
+        public static void GenerisiZvuk(Android.Media.Stream streamType, int volume, Tone toneType, int durationMs)
         {
             ToneGenerator tg = new ToneGenerator(streamType, volume);
-            tg.StartTone(toneType, duratiomMs);
+            tg.StartTone(toneType, durationMs);
         }
 
         /// <summary>
