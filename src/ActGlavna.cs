@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
+using Android.Bluetooth;
 using Android.Content;
 using Android.OS;
 using Android.Support.Design.Widget;
@@ -54,7 +55,7 @@ namespace Norvinia
             }
 
             bluetoothStateChangedReceiver = new BluetoothStateChangedReceiver(this);
-            RegisterReceiver(bluetoothStateChangedReceiver, new IntentFilter("android.bluetooth.adapter.action.STATE_CHANGED"));
+            RegisterReceiver(bluetoothStateChangedReceiver, new IntentFilter(BluetoothAdapter.ActionStateChanged));
 
             BluetoothProviderStart();
         }

@@ -1048,9 +1048,7 @@ namespace Norvinia
                 }
                 else
                 {
-                    string eksponatiId = string.Empty;
-
-                    eksponatiId = "0";
+                    string eksponatiId = "0";
                     foreach (int id in EksponatiId)
                     {
                         eksponatiId += (eksponatiId == string.Empty ? string.Empty : ",") + id.ToString();

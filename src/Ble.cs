@@ -12,8 +12,7 @@ namespace Norvinia
 	{
 		public static long ByteArray2Int64(byte[] bytes)
 		{
-			long value = Convert.ToInt64(BitConverter.ToString(bytes, 0).Replace("-", ""), 16);
-			return value;
+			return Convert.ToInt64(BitConverter.ToString(bytes, 0).Replace("-", ""), 16);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Bluetooth;
 using Android.Content;
 
 namespace Norvinia
@@ -7,7 +8,7 @@ namespace Norvinia
 	/// U paketu BroadcastReceiver.
 	/// </summary>
 	[BroadcastReceiver(Enabled = true)]
-	[IntentFilter(new[] { "android.bluetooth.adapter.action.STATE_CHANGED" })]
+	[IntentFilter(new[] { BluetoothAdapter.ActionStateChanged })]
 	public class BluetoothStateChangedReceiver : BroadcastReceiver
 	{
 		static Activity activity;
@@ -23,9 +24,9 @@ namespace Norvinia
 		public override void OnReceive(Context context, Intent intent)
 		{
 			string action = intent.Action;
-			if (action == "android.bluetooth.adapter.action.STATE_CHANGED")
-			{	int state = intent.GetIntExtra("android.bluetooth.adapter.extra.STATE", int.MinValue);
-				if (state == 12)	// STATE_ON
+			if (action == BluetoothAdapter.ActionStateChanged)
+			{	int state = intent.GetIntExtra(BluetoothAdapter.ExtraState, int.MinValue);
+				if (state == (int)State.On)
 				{
 					if (activity?.GetType() == typeof(ActGlavna))
 						((ActGlavna)activity).BluetoothProviderStart();

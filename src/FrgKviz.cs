@@ -115,8 +115,8 @@ namespace Norvinia
 
 				int bodovi = stavka.Bodovi;
 				string pitanje = stavka.Pitanje.Trim();
-				pitanje += " (" + string.Format(Resources.GetString(Resource.String.kvizBodovi), (object)bodovi) + ")";
-				if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
+				pitanje += " (" + string.Format(Resources.GetString(Resource.String.kvizBodovi), bodovi) + ")";
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
 				{
 					txtKvizPitanje.SetText(Android.Text.Html.FromHtml(pitanje, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
 				}
@@ -149,7 +149,7 @@ namespace Norvinia
 				btnKvizOdgovor4.Click += (sender, e) => { Odgovor(sender, 4, tacanOdgovor, ref kvizData, bodovi); };
 
 				string komentar = stavka.Komentar.Trim();
-				if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
 				{
 					txtKvizKomentar.SetText(Android.Text.Html.FromHtml(komentar, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
 				}
@@ -194,7 +194,7 @@ namespace Norvinia
 								new AlertDialog.Builder(Activity)
 									.SetTitle(kvizData.Kviz.Item1[0].Naziv)
 									.SetMessage(string.Format(Resources.GetString(Resource.String.kvizBodoviSve), kvizData.BodoviZbir))
-									.SetPositiveButton(Resource.String.kvizBodoviOk, (alert, args) => ((Android.App.Activity)Activity).OnBackPressed())
+									.SetPositiveButton(Resource.String.kvizBodoviOk, (alert, args) => Activity.OnBackPressed())
 									.Show();
 								return;
 							}
@@ -340,8 +340,7 @@ namespace Norvinia
 		{
 			try
 			{
-				bool baza = Resources.GetBoolean(Resource.Boolean.baza);
-				if (baza)
+				if (Resources.GetBoolean(Resource.Boolean.baza))
 				{
 					Tuple<System.Collections.Generic.List<Tura>, System.Collections.Generic.List<TuraItem>> kviz = null;
 

@@ -132,7 +132,7 @@ namespace Norvinia
                     foreach (TuraItem turaItem in turaPodaci)
                     {
                         listTuraItem.Add(turaItem);
-                        objektiId.Add(new ObjekatId() { ObjekatTip = turaItem.Tip == "P" ? ObjekatTip.Prostor : ObjekatTip.Eksponat, Id = turaItem.ObjekatId == null ? 0 : (int)turaItem.ObjekatId });
+                        objektiId.Add(new ObjekatId() { ObjekatTip = turaItem.Tip == "P" ? ObjekatTip.Prostor : ObjekatTip.Eksponat, Id = turaItem.ObjekatId ?? 0 });
                     }
                 }
                 else if (ArgTipMapeValue == Resources.GetString(Resource.String.vrtmpInterni))
@@ -332,11 +332,10 @@ namespace Norvinia
                                             }
                                             if (!turaUredu)
                                             {
-                                                args = new Bundle();
                                                 args.PutString(Resources.GetString(Resource.String.varObjekat), Resources.GetString(Resource.String.varProstor));
                                                 args.PutInt(Resources.GetString(Resource.String.varEksponatId), mp.Id);
-                                                Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat() { }, args, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}",
-                                                    (int)Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}");
+                                                Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat(), args, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}",
+                                                    Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, $"{typeof(FrgObjekat).FullName}{Resources.GetString(Resource.String.varProstor)}");
                                             }
                                         }
                                         else if (items[__e.Which] == Resources.GetString(Resource.String.stavka_kontekstnog_izbornika_vr))
@@ -381,8 +380,8 @@ namespace Norvinia
                                                     {
                                                         args.PutString(Resources.GetString(Resource.String.varObjekat), Resources.GetString(Resource.String.varEksponat));
                                                         args.PutInt(Resources.GetString(Resource.String.varEksponatId), mp.Id);
-                                                        Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat() { }, args, true, typeof(FrgObjekat).FullName,
-                                                            (int)Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, typeof(FrgObjekat).FullName);
+                                                        Razno.PostaviFragment(Context, Activity.SupportFragmentManager, false, Resource.Id.frgOsnovaMasterContent, new FrgObjekat(), args, true, typeof(FrgObjekat).FullName,
+                                                            Android.Support.V4.App.FragmentTransaction.TransitFragmentFade, true, typeof(FrgObjekat).FullName);
                                                     }
                                                 }
                                             }));

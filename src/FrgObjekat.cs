@@ -416,7 +416,7 @@ namespace Norvinia
                     if (this.ParentFragment?.GetType() == typeof(FrgTura))
                     {
                         var turaItem = ((FrgTura)this.ParentFragment).listaTuraItem.FirstOrDefault(l => l.ObjekatId == this.objekatId && l.Tip == (this.Arguments.GetString(this.Resources.GetString(Resource.String.FRG_ARG_OBJEKAT_TIP), string.Empty) == this.Resources.GetString(Resource.String.Prostor) ? "P" : "E"));
-                        if (turaItem != null && turaItem != null)
+                        if (turaItem != null)
                         {
                             var index = ((FrgTura)this.ParentFragment).listaTuraItem.IndexOf(turaItem);
                             var listaTuraItemFrgMapa = new List<TuraItem>();
@@ -517,7 +517,7 @@ namespace Norvinia
             if (opis != string.Empty)
             {
                 this.txtObjekatOpis.Visibility = ViewStates.Visible;
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     this.txtObjekatOpis.SetText(Html.FromHtml(opis, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
                 }

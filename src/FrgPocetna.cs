@@ -78,8 +78,8 @@ namespace Norvinia
         {
             Bundle data = new Bundle();
             data.PutString(Resources.GetString(Resource.String.bundle_TuraTip), Resources.GetString(Resource.String.const_tipTureStalna));
-            Shared.Razno.PostaviFragment(Context, ((Android.Support.V4.App.FragmentActivity)Activity).SupportFragmentManager, true, Resource.Id.frgOsnovaMasterContent, new FrgTure(), data, false, typeof(FrgTure).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, false, typeof(FrgTure).FullName);
-            ((Android.App.Activity)Activity).FindViewById<NavigationView>(Resource.Id.navigationView)?.SetCheckedItem(Resource.Id.menuIzlozba);
+            Shared.Razno.PostaviFragment(Context, Activity.SupportFragmentManager, true, Resource.Id.frgOsnovaMasterContent, new FrgTure(), data, false, typeof(FrgTure).FullName, Android.Support.V4.App.FragmentTransaction.TransitFragmentOpen, false, typeof(FrgTure).FullName);
+            Activity.FindViewById<NavigationView>(Resource.Id.navigationView)?.SetCheckedItem(Resource.Id.menuIzlozba);
         }
 
         private void BtnPokusajPonovo_Click(object sender, EventArgs e)
@@ -211,7 +211,7 @@ namespace Norvinia
             if (opis != string.Empty)
             {
                 txtPocetna.Visibility = ViewStates.Visible;
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     txtPocetna.SetText(Html.FromHtml(opis, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
                 }

@@ -100,7 +100,7 @@ namespace Norvinia
                     return;
 
                 //Zvučna notifikacija.
-                Shared.Razno.GenerisiZvuk(Stream.System, 100, Tone.CdmaAbbrAlert, 150);
+                Shared.Razno.GenerisiZvuk(Stream.System, ToneGenerator.MaxVolume, Tone.CdmaAbbrAlert, 150);
 
                 ObradiQr(zxResult.Text);
             }, scanningOptions);

@@ -28,7 +28,7 @@ namespace Norvinia
                 txtTranzicija = viewTranzicija.FindViewById<TextView>(Resource.Id.txtTranzicija);
 
                 string html = Arguments.GetString(Resources.GetString(Resource.String.bundlekey_tranzicijahtml), string.Empty);
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     txtTranzicija.SetText(Html.FromHtml(html, FromHtmlOptions.OptionUseCssColors), TextView.BufferType.Normal);
                 }

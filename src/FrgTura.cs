@@ -197,7 +197,7 @@ namespace Norvinia
             {
                 timer.Stop();
 
-                Shared.Razno.GenerisiZvuk(Stream.System, 100, Tone.CdmaAbbrIntercept, 350);
+                Shared.Razno.GenerisiZvuk(Stream.System, ToneGenerator.MaxVolume, Tone.CdmaAbbrIntercept, 350);
             }
         }
 

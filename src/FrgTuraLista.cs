@@ -151,7 +151,7 @@ namespace Norvinia
             if (opis != string.Empty)
             {
                 txtTuraLista.Visibility = ViewStates.Visible;
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                     txtTuraLista.SetText(Html.FromHtml(opis, FromHtmlOptions.ModeLegacy), TextView.BufferType.Normal);
                 else
                     txtTuraLista.SetText(Html.FromHtml(opis), TextView.BufferType.Normal);

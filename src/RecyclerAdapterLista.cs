@@ -86,8 +86,7 @@ namespace Norvinia
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var view = context.LayoutInflater.Inflate(Resource.Layout.RcvListaItem, parent, false);
-            ViewHolderLista viewHolder = new ViewHolderLista(view);
-            return viewHolder;
+            return new ViewHolderLista(view);
         }
     }
 }

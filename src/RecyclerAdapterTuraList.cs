@@ -75,8 +75,7 @@ namespace Norvinia
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             View itemView = context.LayoutInflater.Inflate(Resource.Layout.RecyclerItemTuraList, parent, false);
-            var vh = new ViewHolderTuraList(itemView);
-            return vh;
+            return new ViewHolderTuraList(itemView);
         }
     }
 }

@@ -66,8 +66,7 @@ namespace Norvinia
             if (turaTip == context.Resources.GetString(Resource.String.turaTipKviz))
             {
                 var reqOptions = new Com.Bumptech.Glide.Request.RequestOptions();
-                var currentDateTime = DateTime.Now;
-                var objKey = new ObjectKey(currentDateTime.ToString(kulturaEnUs));
+                var objKey = new ObjectKey(DateTime.Now.ToString(kulturaEnUs));
                 reqOptions.InvokeSignature(objKey);
                 Glide.With(context).Load(listaTuraItem[position].FotoUri).Apply(reqOptions).Into(vh.imgTureItem);
                 vh.txtTureItemNaziv.Text = listaTuraItem[position].Naziv;
@@ -85,8 +84,7 @@ namespace Norvinia
             else if (turaTip == context.Resources.GetString(Resource.String.turaTipGPS))
             {
                 var reqOptions = new Com.Bumptech.Glide.Request.RequestOptions();
-                var currentDateTime = DateTime.Now;
-                var objKey = new ObjectKey(currentDateTime.ToString(kulturaEnUs));
+                var objKey = new ObjectKey(DateTime.Now.ToString(kulturaEnUs));
                 reqOptions.InvokeSignature(objKey);
                 Glide.With(context).Load(listaTuraItem[position].FotoUri).Apply(reqOptions).Into(vh.imgTureItem);
                 vh.txtTureItemNaziv.Text = listaTuraItem[position].Naziv;
@@ -145,8 +143,7 @@ namespace Norvinia
             else
             {
                 var reqOptions = new Com.Bumptech.Glide.Request.RequestOptions();
-                var currentDateTime = DateTime.Now;
-                var objKey = new ObjectKey(currentDateTime.ToString(kulturaEnUs));
+                var objKey = new ObjectKey(DateTime.Now.ToString(kulturaEnUs));
                 reqOptions.InvokeSignature(objKey);
                 Glide.With(context).Load(listaTuraItem[position].FotoUri).Apply(reqOptions).Into(vh.imgTureItem);
 
@@ -222,9 +219,7 @@ namespace Norvinia
             else
                 itemView = context.LayoutInflater.Inflate(Resource.Layout.turaLokacijaItem, parent, false);
 
-            ViewHolderTure vh = new ViewHolderTure(itemView);
-
-            return vh;
+            return new ViewHolderTure(itemView);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Shared
                 locale = new Java.Util.Locale(PreferenceManager.GetDefaultSharedPreferences(context).GetString(CfgJezikKey, CfgJezikDefaultValue));
             }
 
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 configuration.SetLocale(locale);
                 LocaleList localeList = new LocaleList(locale);
@@ -39,7 +39,7 @@ namespace Shared
                 configuration.Locales = localeList;
                 context = context.CreateConfigurationContext(configuration);
             }
-            else if ((int)Build.VERSION.SdkInt >= 17)
+            else if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
             {
                 configuration.SetLocale(locale);
                 context = context.CreateConfigurationContext(configuration);

@@ -8,9 +8,7 @@ namespace Shared
 
         public static void SetSignal(SignalTip signalTip)
         {
-            SignalSetEventArgs ssea = new SignalSetEventArgs();
-            ssea.SignalTip = signalTip;
-            OnSignalSet(ssea);
+            OnSignalSet(new SignalSetEventArgs { SignalTip = signalTip });
         }
 
         protected static void OnSignalSet(SignalSetEventArgs e)

@@ -23,6 +23,8 @@ namespace Android.Media
 
     public partial class ToneGenerator : Java.Lang.Object
     {
+        public const int MaxVolume = 100;
+
         public ToneGenerator(Stream streamType, int volume)
         {
         }

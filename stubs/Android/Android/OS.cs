@@ -96,6 +96,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        JellyBeanMr1 = 17,
         N = 24,
         P = 28
     }
