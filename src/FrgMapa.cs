@@ -221,43 +221,43 @@ namespace Norvinia
             {
                 List<Prostor> prostori = new List<Prostor>();
                 List<Eksponat> eksponati = new List<Eksponat>();
-                foreach (DataRow tema in ds.Tables["Prostori"].Rows)
+                foreach (DataRow row in ds.Tables["Prostori"].Rows)
                     prostori.Add(new Prostor()
                     {
-                        Id = tema["Id"].TryInt(0).Value
+                        Id = row["Id"].TryInt(0).Value
                         ,
-                        Oznaka = tema["Oznaka"].ToString()
+                        Oznaka = row["Oznaka"].ToString()
                         ,
-                        Naziv = tema["Naziv"].ToString()
+                        Naziv = row["Naziv"].ToString()
                         ,
-                        X = tema["X"].TryInt(0).Value
+                        X = row["X"].TryInt(0).Value
                         ,
-                        Y = tema["Y"].TryInt(0).Value
+                        Y = row["Y"].TryInt(0).Value
                         ,
-                        ThumbnailUri = tema["ThumbnailUri"].ToString()
+                        ThumbnailUri = row["ThumbnailUri"].ToString()
                         ,
-                        OverlayUri = tema["OverlayUri"].ToString()
+                        OverlayUri = row["OverlayUri"].ToString()
                         ,
-                        PanoramaUri = tema["PanoramaUri"].ToString()
+                        PanoramaUri = row["PanoramaUri"].ToString()
                     });
-                foreach (DataRow tema in ds.Tables["Eksponati"].Rows)
+                foreach (DataRow row in ds.Tables["Eksponati"].Rows)
                     eksponati.Add(new Eksponat()
                     {
-                        Id = tema["Id"].TryInt(0).Value
+                        Id = row["Id"].TryInt(0).Value
                         ,
-                        Oznaka = tema["Oznaka"].ToString()
+                        Oznaka = row["Oznaka"].ToString()
                         ,
-                        Naziv = tema["Naziv"].ToString()
+                        Naziv = row["Naziv"].ToString()
                         ,
-                        X = tema["X"].TryInt(0).Value
+                        X = row["X"].TryInt(0).Value
                         ,
-                        Y = tema["Y"].TryInt(0).Value
+                        Y = row["Y"].TryInt(0).Value
                         ,
-                        ThumbnailUri = tema["ThumbnailUri"].ToString()
+                        ThumbnailUri = row["ThumbnailUri"].ToString()
                         ,
-                        OverlayUri = tema["OverlayUri"].ToString()
+                        OverlayUri = row["OverlayUri"].ToString()
                         ,
-                        PanoramaUri = tema["PanoramaUri"].ToString()
+                        PanoramaUri = row["PanoramaUri"].ToString()
                     });
                 mapa = new Tuple<List<Mapa>, List<Prostor>, List<Eksponat>>(null, prostori, eksponati);
             }
