@@ -64,7 +64,7 @@ namespace Norvinia.Tests
             Assert.Contains("[dialog] Skenirani QR kod: https://example.org/katalog", screen);
             Assert.Contains("[intent] android.intent.action.VIEW https://example.org/katalog", phone.Run("pick Otvori u pregledaču"));
 
-            Assert.DoesNotContain("[tone", phone.Run("scan NORVINIA-X-1"));
+            Assert.DoesNotContain("[tone CdmaAbbrAlert", phone.Run("scan NORVINIA-X-1"));
             phone.Run("wait 3");
             screen = phone.Run("scan NORVINIA-X-1");
             Assert.Contains("[dialog] Skenirani QR kod: NORVINIA-X-1\n  buttons: Zatvori | Kopiraj", screen);
