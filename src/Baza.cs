@@ -120,8 +120,8 @@ namespace Norvinia
                             idProstori += (idProstori == string.Empty ? string.Empty : ",") + objekat.Id.ToString();
                         }
                     }
+                    and = "Predmet.PredmetID IN (" + idProstori + ")";
                 }
-                and = "Predmet.PredmetID IN (" + idProstori + ")";
                 Eksponat = connection.Query<Eksponat>(@"   SELECT Predmet.PredmetID AS Id
 	                                                            ,Predmet.PredmetInventarskiBroj AS Oznaka
 	                                                            ,Prev.Prev_tekst_html AS Naziv

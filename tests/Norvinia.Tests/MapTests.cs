@@ -16,16 +16,17 @@ namespace Norvinia.Tests
         private const string Obb = "content://example.norvinia.ZipFileContentProvider/";
 
         [Fact]
-        public void WholeMapShowsAPinForEachPlacedSpace()
+        public void WholeMapShowsAPinForEachPlacedSpaceAndExhibit()
         {
             Phone phone = Phones.Start();
 
             string screen = phone.Run("menu menuMapa");
             Assert.Contains("phtMapa: [" + Obb + "tensor/oraaa/mapa.png 40x30]", screen);
-            // Great Hall (10, 8), Small Hall (30, 20); the building (0, 0) has no pin, nor have the exhibits.
+            // Great Hall (10, 8), Small Hall (30, 20), then the four placed exhibits; the building (0, 0) has no pin.
             Assert.Contains("ImageButton [" + Obb + "datastore/sli/ema_s/lokac/sala1.jpg 4x3] @220,721", screen);
             Assert.Contains("ImageButton [" + Obb + "datastore/sli/ema_s/lokac/sala2.jpg 4x3] @760,1045", screen);
-            Assert.Equal(2, screen.Split("ImageButton [").Length - 1);
+            Assert.Contains("ImageButton [" + Obb + "datastore/sli/ema_s/predmet/amfora_1.jpg 4x3] @274,775", screen);
+            Assert.Equal(6, screen.Split("ImageButton [").Length - 1);
         }
 
         [Fact]
