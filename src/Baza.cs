@@ -41,6 +41,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -149,6 +150,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -223,6 +225,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -279,6 +282,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -360,6 +364,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -837,6 +842,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -1094,6 +1100,7 @@ namespace Norvinia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

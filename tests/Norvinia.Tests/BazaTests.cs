@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+using Device;
 using SharedBasic;
 using Xunit;
 
@@ -84,6 +85,20 @@ namespace Norvinia.Tests
             Assert.Equal(new[] { 1, 2, 3, 4 }, Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Prostor, 1, jezik).Select(l => l.Id));
             Assert.Empty(Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Prostor, 3, jezik));
             Assert.Equal(new[] { 3, 4 }, Baza.EksponatiObjekat(Muzej, Baza.ObjekatTip.Eksponat, 2, jezik).Select(l => l.Id));
+        }
+
+        [Fact]
+        public void ADatabaseThatCannotBeReadShowsEachScreensErrorPanel()
+        {
+            Phone phone = Phones.Start();
+            phone.Run("search kaciga");
+            phone.Run("tap linListaItem");
+            File.Delete(Baza.FilePath);
+
+            Assert.Contains("linGreska:", phone.Run("tap btnObjekatLista"));
+            Assert.Contains("linGreska:", phone.Run("menu menuPocetna"));
+            Assert.Contains("linGreska:", phone.Run("menu menuTure"));
+            Assert.Contains("linGreska:", phone.Run("search amfora"));
         }
 
         [Fact]
