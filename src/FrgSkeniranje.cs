@@ -71,6 +71,8 @@ namespace Norvinia
 
             //Inicijalizacija zxing kamere frame traje oko pola sekunde
             await System.Threading.Tasks.Task.Delay(300);
+            if (!IsResumed)
+                return;
             ChildFragmentManager.BeginTransaction().Replace(Resource.Id.frmSkeniranjeConstrained, zxingScannerFragment).CommitNow();
 
             Skeniranje();

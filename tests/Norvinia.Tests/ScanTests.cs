@@ -1,5 +1,7 @@
 using Android.App;
 using Android.Content;
+using Android.OS;
+using Android.Support.Design.Widget;
 using Device;
 using Xunit;
 using ZXing.Mobile;
@@ -33,6 +35,12 @@ namespace Norvinia.Tests
             {
                 CameraStandIn.HasTorch = true;
             }
+
+            // Left before the camera's start 300 ms after the screen resumed: the camera does not start behind the next screen.
+            phone.Run("menu menuPocetna");
+            DeviceHost.TopActivity.FindViewById<NavigationView>(Resource.Id.navigationView).Pick("menuSkeniranje");
+            Looper.RunPending(0, 50);
+            Assert.DoesNotContain("[camera]", phone.Run("menu menuPocetna"));
         }
 
         [Fact]

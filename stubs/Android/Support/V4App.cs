@@ -97,6 +97,11 @@ namespace Android.Support.V4.App
             get { return added && manager != null; }
         }
 
+        public bool IsResumed
+        {
+            get { return state >= Resumed; }
+        }
+
         public bool IsVisible
         {
             get { return IsAdded && state >= ActivityCreated && View != null && View.Visibility == ViewStates.Visible; }
