@@ -188,7 +188,7 @@ namespace Norvinia
                     }
                 }
                 //Sve QR koduve koje ne pripadaju LocationBeacon-u, prikaži skeniran tekst.
-                alert?.Hide();
+                alert?.Dismiss();
 
                 //Provera da li je validan HTTP/HTTPS URL
                 if (Uri.TryCreate(qr, UriKind.Absolute, out Uri qrUri) && (qrUri.Scheme == Uri.UriSchemeHttp || qrUri.Scheme == Uri.UriSchemeHttps))
