@@ -225,5 +225,11 @@ namespace Norvinia
                 ((FrgObjekat)fragment).MediaPlayerPause();
             }
         }
+
+        public override void OnDestroy()
+        {
+            timer?.Stop();
+            base.OnDestroy();
+        }
     }
 }

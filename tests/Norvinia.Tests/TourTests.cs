@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
+using System.Timers;
 using Android.App;
+using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using Device;
@@ -108,6 +110,11 @@ namespace Norvinia.Tests
             Assert.Contains("txtTuraPozicija: \"1/5\"", screen);
             Assert.Contains("txtObjekatNaziv: \"Velika sala\"", screen);
             Assert.DoesNotContain("ibtnTuraPrethodna", screen);
+
+            // Leaving the walk stops the timer of its item.
+            var tura = ((FragmentActivity)DeviceHost.TopActivity).SupportFragmentManager.FindFragmentByTag(typeof(FrgTura).FullName);
+            phone.Run("back");
+            Assert.False(((Timer)typeof(FrgTura).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tura)).Enabled);
         }
 
         static int ClickHandlers(View view)
