@@ -170,7 +170,7 @@ namespace Norvinia
 
             frgFoto.Arguments = noviArguments;
 
-            this.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frmFotoGalerija, frgFoto).Commit();
+            this.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frmFotoGalerija, frgFoto).CommitAllowingStateLoss();
         }
 
         void PodesiNavigaciju()
