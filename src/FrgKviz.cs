@@ -280,7 +280,7 @@ namespace Norvinia
 								Oznaka = rw["Oznaka"].ToString(),
 								Naziv = rw["Naziv"].ToString(),
 								Opis = rw["Opis"].ToString(),
-								Audio = rw["Opis"].TryBool(false).Value,
+								Audio = rw["Audio"].TryBool(false).Value,
 								Decija = rw["Decija"].TryBool(false).Value,
 								Znakovna = rw["Znakovna"].TryBool(false).Value,
 								Cena = rw["Cena"].TryDouble(0d).Value,
