@@ -120,7 +120,7 @@ namespace Norvinia
             rclTure.SetLayoutManager(new LinearLayoutManager(this.Activity));
             rclTure.SetAdapter(new RecyclerAdapterTure(this.Activity, item, this.Arguments.GetString(Resources.GetString(Resource.String.key_frg_naziv), string.Empty)));
             rclTure.NestedScrollingEnabled = false;
-            rclTure.AddItemDecoration(new DividerItemDecoration(this.Activity, DividerItemDecoration.Horizontal));
+            rclTure.AddItemDecoration(new DividerItemDecoration(this.Activity, DividerItemDecoration.Vertical));
         }
 
         void PodaciCompleted(object sender, AsyncCompletedEventArgs e)
