@@ -254,6 +254,7 @@ namespace Shared
         {
             ToneGenerator tg = new ToneGenerator(streamType, volume);
             tg.StartTone(toneType, durationMs);
+            System.Threading.Tasks.Task.Delay(durationMs).ContinueWith(t => tg.Release());
         }
 
         /// <summary>

@@ -37,6 +37,10 @@ namespace Android.Media
             }
             return true;
         }
+
+        public void Release()
+        {
+        }
     }
 
     [Flags]
