@@ -360,8 +360,8 @@ namespace Shared
                 else if (uri.Scheme.Equals("http", StringComparison.OrdinalIgnoreCase) ||
                         uri.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase))
                 {
-                    WebClient webClient = new WebClient();
-                    webClient.DownloadFile(uri.ToString(), putanjaDestination);
+                    using (WebClient webClient = new WebClient())
+                        webClient.DownloadFile(uri.ToString(), putanjaDestination);
                 }
 
             }
