@@ -68,6 +68,7 @@ namespace Norvinia
                 Razno.KopirajSaUri(Context, Activity.Assets, panoramaUri, fileInfo.FullName);
             Android.Net.Uri panoramaLocalUri = Android.Net.Uri.Parse($"file://{fileInfo.FullName}");
             IPanoramaApiPanoramaResult result = await PanoramaClass.PanoramaApi.LoadPanoramaInfoAsync(googleApiClient, panoramaLocalUri);
+            googleApiClient.Disconnect();
             if (result.Status.IsSuccess)
             {
                 if (result.ViewerIntent != null)

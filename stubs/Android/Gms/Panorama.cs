@@ -56,6 +56,10 @@ namespace Android.Gms.Common.Apis
             }
         }
 
+        public void Disconnect()
+        {
+        }
+
         public partial interface IConnectionCallbacks : Android.Runtime.IJavaObject
         {
             void OnConnected(Bundle connectionHint);
