@@ -76,6 +76,8 @@ namespace Norvinia
                 else
                     Activity.RunOnUiThread(() => { Toast.MakeText(Activity, Resource.String.msg_nedostupna_panorama, ToastLength.Short).Show(); });
             }
+            else
+                Activity.RunOnUiThread(() => { Toast.MakeText(Activity, Resource.String.msg_nedostupna_panorama, ToastLength.Short).Show(); });
         }
 
         public void OnConnectionFailed(ConnectionResult result)
