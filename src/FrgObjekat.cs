@@ -556,7 +556,9 @@ namespace Norvinia
                     {
                         putanja += (putanja == string.Empty ? string.Empty : "/") + uri.PathSegments[i];
                     }
-                    mediaPlayer.SetDataSource(this.Activity.Assets.OpenFd(putanja));
+                    var afd = this.Activity.Assets.OpenFd(putanja);
+                    mediaPlayer.SetDataSource(afd);
+                    afd.Close();
                 }
                 else if (uri.Scheme == "http" || uri.Scheme == "https" || uri.Scheme == "content")
                 {

@@ -328,6 +328,11 @@ namespace Android.Content.Res
         {
             return open();
         }
+
+        /// <summary>Each read opens its own stream here, so there is nothing left to close.</summary>
+        public void Close()
+        {
+        }
     }
 
     public partial class ColorStateList : Java.Lang.Object
